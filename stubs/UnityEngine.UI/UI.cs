@@ -1,0 +1,166 @@
+// Stand-in for Unity UI (not rebuilt): selectables, graphics and layout marks, without drawing.
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Graphic : UIBehaviour
+    {
+        protected UnityAction m_OnDirtyLayoutCallback;
+
+        [field: SerializeField]
+
+        public Color color { get; set; } = Color.white;
+        public RectTransform rectTransform => (RectTransform)transform;
+
+        public virtual void SetLayoutDirty()
+        {
+            if (!IsActive())
+            {
+                return;
+            }
+
+            LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
+            m_OnDirtyLayoutCallback?.Invoke();
+        }
+    }
+
+    public class MaskableGraphic : Graphic
+    {
+    }
+
+    public class Image : MaskableGraphic
+    {
+        [field: SerializeField]
+        public Sprite sprite { get; set; }
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        [field: SerializeField]
+        public bool ignoreLayout { get; set; }
+    }
+
+    /// <summary>Rects marked for layout rebuild; the frame loop rebuilds (clears) them at the end of each frame.</summary>
+    public static class LayoutRebuilder
+    {
+        internal static readonly HashSet<RectTransform> Pending = new HashSet<RectTransform>();
+
+        public static void MarkLayoutForRebuild(RectTransform rect) => Pending.Add(rect);
+
+        internal static void RebuildPending() => Pending.Clear();
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        [field: SerializeField]
+        public bool interactable { get; set; } = true;
+
+        public virtual bool IsInteractable() => interactable;
+
+        public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [field: SerializeField]
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+            {
+                Press();
+            }
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData) => Press();
+
+        private void Press()
+        {
+            if (IsActive() && IsInteractable())
+            {
+                onClick.Invoke();
+            }
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        [SerializeField]
+
+        private bool IsOn;
+
+        [field: SerializeField]
+
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        public bool isOn
+        {
+            get => IsOn;
+            set
+            {
+                if (IsOn != value)
+                {
+                    IsOn = value;
+                    onValueChanged.Invoke(value);
+                }
+            }
+        }
+
+        public void SetIsOnWithoutNotify(bool value) => IsOn = value;
+
+        public void OnPointerClick(PointerEventData eventData) => OnSubmit(eventData);
+
+        public void OnSubmit(BaseEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+            {
+                isOn = !isOn;
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField]
+
+        private float Value;
+
+        [field: SerializeField]
+
+        public float minValue { get; set; }
+        [field: SerializeField]
+        public float maxValue { get; set; } = 1f;
+        [field: SerializeField]
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+        public float value
+        {
+            get => Value;
+            set
+            {
+                float clamped = Mathf.Clamp(value, minValue, maxValue);
+                if (Value != clamped)
+                {
+                    Value = clamped;
+                    onValueChanged.Invoke(clamped);
+                }
+            }
+        }
+    }
+}
