@@ -109,8 +109,8 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject clone = Clone.Hierarchy(source, map);
             clone.name = source.name + "(Clone)";
-            clone.transform.SetParent(parent, false);
             Clone.Fields(map);
+            clone.transform.SetParent(parent, false);
             clone.ActivateNew();
             return (T)map[original];
         }
