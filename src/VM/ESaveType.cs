@@ -1,0 +1,7 @@
+namespace VM
+{
+    public enum ESaveType
+    {
+        Manual,
+    }
+}
