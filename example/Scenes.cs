@@ -1,3 +1,5 @@
+using UnityEngine.StandIn;
+
 namespace Example
 {
     /// <summary>The one place where scene builders are registered; the order is the build index.</summary>
@@ -7,6 +9,20 @@ namespace Example
         {
             // Builders are added per scene by the issues that bring each scene:
             // Engine.RegisterScene("SceneName", BuildSceneName);
+            Engine.RegisterScene("PCScenarioLoader", StartScenes.ScenarioLoader);
+            Engine.RegisterScene("PCLoadingScreen", StartScenes.LoadingScreen);
+            Engine.RegisterScene("PCGame", GameScenes.MainScene);
+            Engine.RegisterScene("PCWorld", GameScenes.World);
+            Engine.RegisterScene("PCUI", GameScenes.UI);
+            Engine.RegisterScene("PCTerrain_Default", () => GameScenes.Terrain(512));
+            Engine.RegisterScene("PCPrologue", () => GameScenes.Terrain(384));
+            Engine.RegisterScene("PCArtGym", () => GameScenes.Terrain(256));
+            Engine.RegisterScene("PCArchTest", GameScenes.ArchTest);
+            Engine.RegisterScene("PCLevelGenerator", GameScenes.LevelGenerator);
+            foreach (string square in new[] { "Forest", "Hills", "Lake", "Dunes", "Canyon" })
+            {
+                Engine.RegisterScene("PCMapSquare_" + square, () => GameScenes.MapSquare(square));
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -19,14 +20,33 @@ namespace Tests
         }
 
         /// <summary>Runs the start with <paramref name="args"/> (as on the command line) on the input lines in a new data folder; returns the output.</summary>
-        public static string Run(string args, params string[] lines) => RunIn(NewDataFolder(), args, lines);
+        public static string Run(string args, params object[] lines) => RunIn(NewDataFolder(), args, lines);
 
-        /// <summary>Runs the start with its data in <paramref name="data"/> (kept between runs, as saves and prefs are).</summary>
-        public static string RunIn(string data, string args, params string[] lines)
+        /// <summary>Runs the start with its data in <paramref name="data"/> (kept between runs, as saves and prefs are).
+        /// A line may also be an Action, run between the frames where it stands.</summary>
+        public static string RunIn(string data, string args, params object[] lines)
         {
             Engine.Reset();
             string[] all = new[] { "--data", data }.Concat(args.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
-            return Capture(() => Example.Start.Run(all, new StringReader(string.Join("\n", lines))));
+            return Capture(() => Example.Start.Run(all, new LineReader(lines)));
+        }
+
+        private sealed class LineReader : TextReader
+        {
+            private readonly Queue<object> Lines;
+
+            public LineReader(object[] lines) => Lines = new Queue<object>(lines);
+
+            public override string ReadLine()
+            {
+                while (Lines.Count > 0 && Lines.Peek() is Action action)
+                {
+                    Lines.Dequeue();
+                    action();
+                }
+
+                return Lines.Count > 0 ? (string)Lines.Dequeue() : null;
+            }
         }
 
         public static string NewDataFolder()

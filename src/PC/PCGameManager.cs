@@ -44,7 +44,6 @@ using PC.Scenarios;
 using PC.Statistics;
 using PC.Tokens;
 using PC.UI;
-using UnityEngine.Rendering;
 using Application = UnityEngine.Application;
 
 namespace PC
@@ -242,6 +241,7 @@ namespace PC
 
 		public void RemoveOnGameReadyToPlayListenerIfWasInvoked(Action listener)
 		{
+			EventGameReadyToPlay -= listener;
 		}
 
 		public bool IsGameInitialized()
@@ -1336,15 +1336,14 @@ namespace PC
 		}
 
 		/// <summary>
-		/// The factory's default load path is saved before the check and put back afterwards, so
-		/// checking for a file never changes the default path. The temporary command is then
-		/// destroyed.
+		/// The load file name is saved before the check and put back afterwards, so checking for a
+		/// file never changes it. The temporary command is then destroyed.
 		/// </summary>
 		public bool IsSaveExist(string saveName)
 		{
 			VMReadMetaCommand readMetaCommand = GenericFactory.Create<VMReadMetaCommand>(this);
 			
-			string currentSaveName = readMetaCommand.Settings.RelativePathLoadFile;
+			string currentSaveName = readMetaCommand.Settings.LoadFile;
 			readMetaCommand.Settings.LoadFile = saveName;
 			
 			bool isSaveExist = VMSaveLoadCommandAbstract.IsFileExist(readMetaCommand.Settings, readMetaCommand.Settings.LoadFile);

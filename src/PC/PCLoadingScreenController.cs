@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PC.Conditions;
 using PC.Installers;
 using PC.PCInput;
 using PC.WorldView.ViewModels;

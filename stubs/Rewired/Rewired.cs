@@ -12,6 +12,7 @@ namespace Rewired
     {
         private static readonly Dictionary<int, Player> Players = new Dictionary<int, Player>();
         private static Dictionary<string, string> ActionCategories;
+        private static Dictionary<KeyCode, List<string>> KeyActions;
 
         static ReInput()
         {
@@ -19,6 +20,7 @@ namespace Rewired
             {
                 Players.Clear();
                 ActionCategories = null;
+                KeyActions = null;
             };
         }
 
@@ -27,23 +29,39 @@ namespace Rewired
         /// <summary>The map category of an action, from the input manager data; unlisted ones are "Default".</summary>
         internal static string CategoryOf(string action)
         {
-            if (ActionCategories == null)
+            LoadData();
+            return ActionCategories.TryGetValue(action, out string name) ? name : "Default";
+        }
+
+        /// <summary>Whether a keyboard key is mapped to the action in the input manager data (a key may serve one action per category).</summary>
+        internal static bool IsMapped(KeyCode key, string action)
+        {
+            LoadData();
+            return KeyActions.TryGetValue(key, out List<string> actions) && actions.Contains(action);
+        }
+
+        private static void LoadData()
+        {
+            if (ActionCategories != null)
             {
-                string path = Path.Combine(Resources.Root, "RewiredInputManager.json");
-                var data = File.Exists(path) ? JsonConvert.DeserializeObject<InputManagerData>(File.ReadAllText(path)) : null;
-                ActionCategories = new Dictionary<string, string>();
-                foreach (var category in data?.Categories ?? new Dictionary<string, List<string>>())
-                {
-                    category.Value.ForEach(a => ActionCategories[a] = category.Key);
-                }
+                return;
             }
 
-            return ActionCategories.TryGetValue(action, out string name) ? name : "Default";
+            string path = Path.Combine(Resources.Root, "RewiredInputManager.json");
+            var data = File.Exists(path) ? JsonConvert.DeserializeObject<InputManagerData>(File.ReadAllText(path)) : new InputManagerData();
+            ActionCategories = new Dictionary<string, string>();
+            foreach (var category in data.Categories)
+            {
+                category.Value.ForEach(a => ActionCategories[a] = category.Key);
+            }
+
+            KeyActions = data.Keyboard;
         }
 
         private sealed class InputManagerData
         {
-            public Dictionary<string, List<string>> Categories = null;
+            public Dictionary<string, List<string>> Categories = new Dictionary<string, List<string>>();
+            public Dictionary<KeyCode, List<string>> Keyboard = new Dictionary<KeyCode, List<string>>();
         }
 
         public sealed class PlayerHelper
@@ -69,8 +87,9 @@ namespace Rewired
 
         public ControllerHelper controllers { get; } = new ControllerHelper();
 
-        /// <summary>True when the action is down this frame and its map category is enabled.</summary>
-        public bool GetButtonDown(string actionName) => Input.GetActionDown(actionName) && Enabled(actionName);
+        /// <summary>True when the action, or a keyboard key mapped to it, is down this frame and its map category is enabled.</summary>
+        public bool GetButtonDown(string actionName) =>
+            (Input.GetActionDown(actionName) || Input.KeysDown.Any(k => ReInput.IsMapped(k, actionName))) && Enabled(actionName);
 
         /// <summary>Any enabled action or any keyboard key down this frame.</summary>
         public bool GetAnyButtonDown() => Input.ActionsDown.Any(Enabled) || Input.KeysDown.Count > 0;

@@ -117,6 +117,22 @@ namespace UnityEngine
         public void Release() { }
     }
 
+    /// <summary>Keeps the global float properties set for every shader; nothing is drawn.</summary>
+    public class Shader : Object
+    {
+        internal static readonly System.Collections.Generic.Dictionary<string, float> GlobalFloats = new System.Collections.Generic.Dictionary<string, float>();
+
+        public static void SetGlobalFloat(string name, float value) => GlobalFloats[name] = value;
+    }
+
+    /// <summary>Level-of-detail group; the stand-in draws nothing, so there are no renderer bounds to fit.</summary>
+    public class LODGroup : Component
+    {
+        public void RecalculateBounds()
+        {
+        }
+    }
+
     public class Camera : Behaviour
     {
     }

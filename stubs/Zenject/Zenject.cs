@@ -43,6 +43,9 @@ namespace Zenject
 
         public void BindInstance<TContract>(TContract instance) => Bind<TContract>().FromInstance(instance);
 
+        /// <summary>Binds one instance under every contract type given.</summary>
+        public ConcreteBinder<object> Bind(params Type[] contractTypes) => new ConcreteBinder<object>(this, false, contractTypes);
+
         public TContract Resolve<TContract>() => (TContract)(TryResolve(typeof(TContract)) ?? throw new ZenjectException($"Unable to resolve '{typeof(TContract)}'"));
 
         public object TryResolve(Type contract) => Bindings.TryGetValue(contract, out object instance) ? instance : Parent?.TryResolve(contract);
@@ -108,16 +111,22 @@ namespace Zenject
     {
         private readonly DiContainer Container;
         private readonly bool Rebind;
+        private readonly Type[] Contracts;
 
-        internal ConcreteBinder(DiContainer container, bool rebind)
+        internal ConcreteBinder(DiContainer container, bool rebind, params Type[] contracts)
         {
             Container = container;
             Rebind = rebind;
+            Contracts = contracts.Length > 0 ? contracts : new[] { typeof(TContract) };
         }
 
         public ConcreteBinder<TContract> FromInstance(TContract instance)
         {
-            Container.SetBinding(typeof(TContract), instance, Rebind);
+            foreach (Type contract in Contracts)
+            {
+                Container.SetBinding(contract, instance, Rebind);
+            }
+
             return this;
         }
     }

@@ -270,9 +270,8 @@ namespace PC.Commands
         private void OnSceneUnloadedWithLoadMainMenu(Scene scene)
         {
             ScenesToUnload.Remove(scene.name);
-            // This reports the fraction still remaining, going from 1 down to 0, unlike
-            // OnSceneUnloaded, which reports the fraction done.
-            LoadingScreenManager.SetLoadingProgress(PCLoadingScreenManager.ELoadingPhase.UnloadingScenes, ScenesToUnload.Count / (float) ScenesToUnloadCount);
+            // Reports the fraction done, as OnSceneUnloaded does.
+            LoadingScreenManager.SetLoadingProgress(PCLoadingScreenManager.ELoadingPhase.UnloadingScenes, (ScenesToUnloadCount - ScenesToUnload.Count) / (float) ScenesToUnloadCount);
             if (ScenesToUnload.Count == 0)
             {
                 PrintLog("STOPWATCH: scenes unloaded [" + VMSaveLoadSettings.GetFormattedElapsedTime(Watch) + "]");
@@ -520,12 +519,12 @@ namespace PC.Commands
                     allScenesLoadingOperations.Dequeue();
                     PrintLog("Scene Loaded: " + SceneLoadingWatch.ElapsedMilliseconds);
                     SceneLoadingWatch.Restart();
-                    // The phase is picked by comparing queue references; any other queue falls
-                    // through to ActivatingUIScene.
+                    // The phase is picked by comparing queue references; the UI queue, like any
+                    // other, reports ActivatingUIScene.
                     var phase = allScenesLoadingOperations == CoreScenesLoadingOperations
                         ? PCLoadingScreenManager.ELoadingPhase.ActivatingScenes
                         : (allScenesLoadingOperations == AfterLoadingDataScenesLoadingOperations
-                            ? PCLoadingScreenManager.ELoadingPhase.LoadingUIScene
+                            ? PCLoadingScreenManager.ELoadingPhase.ActivatingUIScene
                             : PCLoadingScreenManager.ELoadingPhase.ActivatingUIScene);
                     LoadingScreenManager.SetLoadingProgress(phase, (float) ++finishedOperations / totalOperationsCount);
                 }

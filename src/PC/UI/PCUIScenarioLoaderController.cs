@@ -66,6 +66,8 @@ namespace PC.UI
         {
             ClearObjectsFromOldScenes();
             LoadButton.onClick.AddListener(OnLoad);
+            StartButton.onClick.AddListener(OnDefaultStart);
+            ArtGymButton.onClick.AddListener(OnArtGymStart);
 
             // Dropdown option text is the ruleset ID, and CheckCanStartLevelGenerator looks the
             // ruleset up again by that text.
@@ -90,9 +92,9 @@ namespace PC.UI
                 if (!asset.ShowInScenarioLoader)
                     continue;
                 
-                // Development-only scenarios are skipped here, so the "(only in Development
-                // Build)" suffix below is never added.
-                if (asset.OnlyInDevelopmentBuild)
+                // Development-only scenarios are listed only in a development build, with the
+                // "(only in Development Build)" suffix below.
+                if (asset.OnlyInDevelopmentBuild && !Debug.isDebugBuild)
                     continue;
                 
                 // Each button is cloned beside the hidden prefab, so it sits in the same layout

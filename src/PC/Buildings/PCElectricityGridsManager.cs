@@ -1,0 +1,6 @@
+namespace PC.Buildings
+{
+    public class PCElectricityGridsManager : PCManager
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using VM;
+
+namespace PC.Buildings
+{
+    public class PCUsageSlotsManager : VMSerializableScriptableObject
+    {
+    }
+}

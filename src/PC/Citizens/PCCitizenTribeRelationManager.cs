@@ -1,0 +1,8 @@
+using VM;
+
+namespace PC.Citizens
+{
+    public class PCCitizenTribeRelationManager : VMSerializableScriptableObject
+    {
+    }
+}

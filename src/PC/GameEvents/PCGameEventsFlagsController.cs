@@ -1,0 +1,6 @@
+namespace PC.GameEvents
+{
+    public class PCGameEventsFlagsController : PCManager
+    {
+    }
+}

@@ -1,0 +1,23 @@
+using PC.Mods;
+using UnityEngine;
+
+namespace PC
+{
+	/// <summary>
+	/// Default settings of a game: the tick rate, the day length and the size of generated maps.
+	/// </summary>
+	[CreateAssetMenu(menuName = "PC/Defaults", fileName = "PCDefaults")]
+	public class PCDefaults : ScriptableObject, IModableManager
+	{
+		/// <summary>
+		/// Seconds of game time per tick.
+		/// </summary>
+		public float BaseTickFrequency = 0.5f;
+		public int TicksPerDay = 24;
+
+		/// <summary>
+		/// Tiles per side of a generated map.
+		/// </summary>
+		public Vector2Int MapSquaresSize = new Vector2Int(64, 64);
+	}
+}

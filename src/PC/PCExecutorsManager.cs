@@ -1,0 +1,8 @@
+using VM;
+
+namespace PC
+{
+	public class PCExecutorsManager : VMSerializableScriptableObject
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace PC
+{
+	public class PCWaterManager : PCManager
+	{
+	}
+}

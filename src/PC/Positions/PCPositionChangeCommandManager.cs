@@ -1,0 +1,8 @@
+using VM;
+
+namespace PC.Positions
+{
+    public class PCPositionChangeCommandManager : VMSerializableScriptableObject
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace PC.Statistics
+{
+    public class PCDailyLogsManager : PCManager
+    {
+    }
+}
