@@ -18,6 +18,7 @@ namespace Example
             Context(Add<PCMainSceneInstaller>("MainSceneInstaller"));
             Add<PCMainSceneInitializer>("MainSceneInitializer");
             Add<PCWindowTransitionEffect>("WindowTransitionEffect");
+            Add<PCTerrainGridSelectionController>("TerrainGridSelection");
         }
 
         public static void World()

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using UnityEngine;
 using VM;
@@ -16,6 +17,11 @@ namespace PC
 		[Inject] private PCCoroutineManager CoroutineManager;
 
 		private IEnumerator Ticking;
+
+		/// <summary>
+		/// Raised on every tick, while it runs.
+		/// </summary>
+		public event Action EventTick;
 
 		public int CurrentTick => State.CurrentTick;
 		public bool GetTimePaused => State.Speed == 0f;
@@ -87,6 +93,7 @@ namespace PC
 					{
 						state.IsUpdating = true;
 						state.CurrentTick++;
+						EventTick?.Invoke();
 						state.IsUpdating = false;
 					}
 				}

@@ -42,6 +42,7 @@ namespace VM
                 ContractResolver = Resolver,
                 Converters = { this },
                 TypeNameHandling = TypeNameHandling.Auto,
+                ReferenceLoopHandling = ReferenceLoopHandling.Serialize,
                 MaxDepth = null,
             });
         }

@@ -154,5 +154,6 @@ namespace UnityEngine
         F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
         LeftShift = 304,
         LeftControl = 306,
+        Mouse0 = 323,
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PC.LevelGenerator;
 using PC.Logistics;
 using UnityEngine;
 using Zenject;
@@ -8,7 +9,7 @@ namespace PC.TerrainGrid
 {
     /// <summary>
     /// The tile grid of a terrain scene: it registers the scene as the game's terrain and holds the
-    /// region availability and the fog of war.
+    /// tiles, the region availability and the fog of war.
     /// </summary>
     public class PCTerrainGridController : MonoBehaviour
     {
@@ -22,6 +23,9 @@ namespace PC.TerrainGrid
         [Inject] private PCGameManager GameManager;
         [Inject] private PCTerrainGridManager TerrainGridManager;
         [Inject] private PCLogisticManager LogisticManager;
+        [Inject] private PCLevelGeneratorManager LevelGeneratorManager;
+
+        private readonly Dictionary<Vector2Int, PCTerrainGridTile> TilesByIndex = new Dictionary<Vector2Int, PCTerrainGridTile>();
 
         /// <summary>
         /// Tiles from the centre to the edge of the starting region.
@@ -31,6 +35,13 @@ namespace PC.TerrainGrid
 
         public PCTerrainRegionAvailabilityController TerrainRegionAvailabilityController { get; private set; }
         public PCTerrainGridFogOfWarController TerrainGridFogOfWarController { get; private set; }
+
+        public int GetGlobalTilesCountX => TerrainGridManager.TerrainSize / TerrainGridManager.UnitsPerTile;
+        public int GetGlobalTilesCountY => GetGlobalTilesCountX;
+        public int GetMinTileIndexX => 0;
+        public int GetMinTileIndexY => 0;
+        public int GetMaxTileIndexX => GetGlobalTilesCountX - 1;
+        public int GetMaxTileIndexY => GetGlobalTilesCountY - 1;
 
         private void Awake()
         {
@@ -56,6 +67,42 @@ namespace PC.TerrainGrid
                 for (int y = 0; y < size; y++)
                 {
                     yield return new Vector2Int(x, y);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The tile at a global index; null off the grid.
+        /// </summary>
+        public PCTerrainGridTile GetTile(int globalX, int globalY)
+        {
+            var index = new Vector2Int(globalX, globalY);
+            if (globalX < GetMinTileIndexX || globalY < GetMinTileIndexY || globalX > GetMaxTileIndexX || globalY > GetMaxTileIndexY)
+            {
+                return null;
+            }
+
+            if (!TilesByIndex.TryGetValue(index, out PCTerrainGridTile tile))
+            {
+                TilesByIndex[index] = tile = new PCTerrainGridTile(globalX, globalY, TerrainGridFogOfWarController);
+            }
+
+            return tile;
+        }
+
+        /// <summary>
+        /// The maps whose data fill the grid, each from its first tile column: the terrain scene and, on
+        /// a generated map, its sections' map squares side by side.
+        /// </summary>
+        public IEnumerable<(string Map, int X)> GetMapParts()
+        {
+            yield return (gameObject.scene.name, 0);
+            List<PCLevelGeneratorLoader.SectionData> sections = LevelGeneratorManager.LevelGeneratorLoader.TerrainSections;
+            for (int i = 0; i < sections.Count && gameObject.scene.name == GameManager.LevelGeneratorScene; i++)
+            {
+                if (sections[i].MapSquareAsset)
+                {
+                    yield return (sections[i].MapSquareAsset.Data.ID, i * GetGlobalTilesCountX / sections.Count);
                 }
             }
         }

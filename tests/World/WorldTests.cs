@@ -1,0 +1,152 @@
+using System;
+using System.Linq;
+using PC;
+using PC.Buildings;
+using PC.TerrainGrid;
+using UnityEngine;
+using Xunit;
+using static Tests.GameKit;
+
+namespace Tests
+{
+    /// <summary>The world model of the console's jobs J20, J21 and J27, driven as their commands drive it.</summary>
+    public class WorldTests
+    {
+        private static readonly object[] DefaultGame = { "wait 5", "click StartButton", "wait 250", "key Return", "wait 30" };
+
+        private static PCResourceManager Resources => Asset<PCResourceManager>("Managers/PCResourceManager");
+        private static PCResourceDepositManager Deposits => Asset<PCResourceDepositManager>("Managers/PCResourceDepositManager");
+        private static PCBuildingManagerState Buildings => Asset<PCBuildingManager>("Managers/PCBuildingManager").GetState();
+        private static PCTerrainGridTile Tile(int x, int y) => PCTerrainGridController.Instance.GetTile(x, y);
+        private static PCTerrainGridSelectionController Selection => UnityEngine.Object.FindObjectOfType<PCTerrainGridSelectionController>();
+        private static PCResourceDepositInstance Spring => Tile(60, 66).Content.GetResource();
+        private static int Value(string id) => Resources.GetResource(id).Value;
+        private static int Amount(PCResourceDepositInstance deposit, string id) => deposit.ResourceDepositsCollection.GetValueByResourceData().Single(a => a.Key.GetId() == id).Value;
+        private static object Act(Action action) => action;
+
+        [Fact]
+        public void J20_ResourcesRefuseUnknownIdsAndSkipLockedOnes()
+        {
+            Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
+            {
+                Assert.False(Resources.AddResourcesForDebugPurpose("Gold", 5) || Resources.SetResourceTo("Gold", 5));
+                Resources.AddResourcesForDebugPurpose(10, true);
+                Resources.AddResourcesForDebugPurpose(5);
+                Assert.Equal((15, 5), (Value("Wood"), Value("Electronics")));
+                Assert.True(Resources.SetResourceTo("Wood", 3));
+                Resources.GetResource("ResearchPoints").ChangeResourceValue(-20);
+                Assert.Equal((3, 0), (Value("Wood"), Value("ResearchPoints")));
+                var influence = GameManager.InfluenceManager();
+                influence.AddInfluence(150);
+                Assert.Equal(100, influence.Influence);
+                influence.AddInfluence(20 - influence.Influence);
+                Assert.Equal(20, influence.Influence);
+            }) }));
+        }
+
+        [Fact]
+        public void J21_SuppliesReplenishDepleteAndScavengeFromTheSelectedTile()
+        {
+            string output = Game.Run(Loader, Lines(DefaultGame, new[] { "point 60 66", "key Mouse0", Act(() =>
+            {
+                PCResourceDepositInstance spring = Selection.GetCurrentSelectedTile().Content.GetResource(), scrap = Tile(70, 62).Content.GetResource();
+                Assert.True(spring.IsReplenishable && !Selection.IsBuildingActivitySelectedObject);
+                PCResourceAsset water = spring.ResourceDeposit.Asset.Data.Resources[0].Resource;
+                spring.ResourceDepositsCollection.AddResource(water, -30);
+                scrap.ResourceDeposit.AddResource("Plastic", -30);
+                foreach (PCTerrainGridTile tile in Enumerable.Range(0, 128 * 128).Select(i => Tile(i / 128, i % 128)))
+                {
+                    if (tile.Content.GetResource()?.IsReplenishable == true)
+                    {
+                        tile.Content.GetResource().ReplenishAllResources();
+                    }
+
+                    tile.VisibilityController.QuickReveal();
+                }
+
+                Assert.Equal((40, 0, 128 * 128), (spring.GetResourceAmount(water), Amount(scrap, "Plastic"), PCTerrainGridController.Instance.TerrainGridFogOfWarController.RevealedTiles.Count));
+                Deposits.ToggleSuppliesDepletion();
+                spring.ResourceDepositsCollection.AddResource(water, -30);
+                Assert.Equal(40, spring.GetResourceAmount(water));
+                Deposits.ToggleSuppliesDepletion();
+                spring.ResourceDepositsCollection.AddResource(water, -20);
+                spring.ResourceDeposit.Asset.Data.DepositReplenishRate.ForEach(rate => rate.Item3 = Mathf.RoundToInt(1f / Asset<PCDefaults>("PCDefaults").BaseTickFrequency));
+                spring.ReplenishController.RestartReplenishEvents(spring.ResourceDeposit.Asset.Data.DepositReplenishRate, true);
+            }), "wait 75", Act(() => Assert.Equal(25, Amount(Spring, "GoodWater"))), "point 72 66", "key Mouse0", Act(() =>
+            {
+                PCResourceDepositInstance ruin = Selection.GetCurrentSelectedTile().Content.GetStructure().GetResourceDepositInstance();
+                foreach (PCResourceAsset resource in ruin.ResourceDepositsCollection.GetValueByResourceData().Keys.ToList())
+                {
+                    int amount = ruin.GetResourceAmount(resource);
+                    Resources.AddResourcesForDebugPurpose(resource.GetId(), amount);
+                    ruin.ResourceDepositsCollection.AddResource(resource, -amount);
+                }
+
+                Assert.True(Selection.IsBuildingActivitySelectedObject && ruin.ResourceDepositsCollection.Amounts.All(a => a.Amount == 0));
+                Assert.Equal((20, 5), (Value("Plastic"), Value("Electronics")));
+                Tile(63, 67).Content.TileResource.ResourceDeposit.AddResource("Plastic", 7);
+                Tile(63, 67).Content.TileResource.ResourceDeposit.AddResource("Gold", 7);
+                Assert.Equal(7, Amount(Tile(63, 67).Content.TileResource, "Plastic"));
+            }) }));
+            Assert.Contains("[Warning] There is no resource Gold", output);
+        }
+
+        [Fact]
+        public void J27_GeneratedMapBuildingsUpgradeBuildAndRunTheRadio()
+        {
+            string output = Game.Run(Loader, Lines(Generate, Play, new[] { Act(() =>
+            {
+                Assert.Equal("WaterSpring", Tile(12 + 32, 34).Content.GetResource().GetName());
+                PCBuildingInstance encampment = Buildings.CreatedStructures.EncampmentInstance;
+                Assert.Empty(Buildings.CreatedStructures.StorageBuildingInstances);
+                for (int i = 0; i < 3; i++)
+                {
+                    encampment.UpgradeImmediate(encampment.GetUpgradeBuilding());
+                }
+
+                Assert.Equal("WarehouseLarge", Buildings.CreatedStructures.StorageBuildingInstances.Single().Building.GetAssetID());
+                Assert.Null(Buildings.CreatedStructures.EncampmentInstance);
+                var radio = Buildings.CreatedStructures.BuildingInstances.Select(b => b.GetFunctionInstanceByType<IPCBuildingFunctionModuleImmigrationHandlerProvider>())
+                    .Single(provider => provider != null).GetImmigrationHandlerModule();
+                radio.CONSOLE_RequestDefinedWave(3);
+                radio.CONSOLE_SkipSearchTime();
+                radio.CONSOLE_SkipMarchTime();
+                radio.CONSOLE_RequestAnyEntry();
+                radio.CONSOLE_SkipSearchTime();
+                Assert.IsType<PCConstructionProductionCycleCommand>(Tile(32, 29).Content.GetStructure().GetStructureContent());
+                Buildings.ToggleInstantConstruction();
+            }), "wait 40", Act(() => Assert.Null(Tile(32, 29).Content.GetStructure().GetStructureContent())) }));
+            string[] logs = { "Encampment upgraded to Warehouse", "Warehouse upgraded to WarehouseLarge", "[Warning] WarehouseLarge has no upgrade",
+                "Wave 3 found by the radio march to the city", "Wave 3 arrived in the city", "Immigrants entered the city", "Shelter was built" };
+            Assert.Equal(logs.OrderBy(output.IndexOf), logs);
+        }
+
+        [Fact]
+        public void WorldSurvivesSaveAndLoadAndTicksOn()
+        {
+            PCBuildingFunctionModuleImmigrationHandler Radio() => Tile(62, 64).Content.GetStructure().BuildingInstance.ImmigrationHandler;
+            ((int, int, bool, string, bool, bool) World, int Water, int March) saved = default, loaded = default;
+            ((int, int, bool, string, bool, bool), int, int) Read() => ((Value("Wood"), GameManager.InfluenceManager().Influence, Deposits.AreSuppliesUnDepletable,
+                Tile(64, 64).Content.GetStructure().BuildingInstance.Building.GetAssetID(), Buildings.InstantConstruction, Radio().BuildingInstance.ImmigrationHandler == Radio()),
+                Amount(Spring, "GoodWater"), Radio().MarchTicksLeft);
+            string data = Game.NewDataFolder();
+            Game.RunIn(data, Loader, Lines(DefaultGame, new[] { Act(() =>
+            {
+                Resources.SetResourceTo("Wood", 42);
+                GameManager.InfluenceManager().AddInfluence(33);
+                Spring.ResourceDeposit.AddResource("GoodWater", -35);
+                Spring.ReplenishController.RestartReplenishEvents(new() { new PCDepositReplenishRate { Item1 = Spring.ResourceDeposit.Asset.Data.Resources[0].Resource, Item2 = 5, Item3 = 4 } }, true);
+                Deposits.ToggleSuppliesDepletion();
+                Buildings.CreatedStructures.EncampmentInstance.UpgradeImmediate(Buildings.CreatedStructures.EncampmentInstance.GetUpgradeBuilding());
+                Buildings.ToggleInstantConstruction();
+                Radio().CONSOLE_SkipSearchTime();
+                GameManager.EventAfterGameSaved += () => saved = Read();
+            }), "key F5", "wait 10" }));
+            Game.RunIn(data, Loader, "wait 5", "click LoadButton", "wait 250", Act(() => loaded = Read()), "key Return", "wait 40",
+                Act(() => Assert.Null(Tile(64, 61).Content.GetStructure().GetStructureContent())));
+            Assert.Equal(((42, 33, true, "Warehouse", true, true), 5), (saved.World, saved.Water));
+            Assert.Equal(saved.World, loaded.World);
+            Assert.True(loaded.Water > saved.Water && loaded.March < saved.March, $"{saved} then {loaded}");
+        }
+    }
+}
