@@ -9,6 +9,7 @@ namespace Example
         {
             // Builders are added per scene by the issues that bring each scene:
             // Engine.RegisterScene("SceneName", BuildSceneName);
+            Engine.RegisterScene("PCMainMenu_New", MenuScenes.MainMenu);
             Engine.RegisterScene("PCScenarioLoader", StartScenes.ScenarioLoader);
             Engine.RegisterScene("PCLoadingScreen", StartScenes.LoadingScreen);
             Engine.RegisterScene("PCGame", GameScenes.MainScene);

@@ -1,7 +1,5 @@
 using PC;
-using PC.Conditions;
 using PC.Extensions;
-using PC.Functions;
 using PC.PCInput;
 using PC.Scenarios;
 using System.Collections;

@@ -4,10 +4,6 @@ using PC;
 using PC.WorldView;
 using UnityEngine;
 using PC.TerrainGrid;
-using PC.Conditions;
-using PC.Units;
-using PC.Expressions;
-using PC.Functions;
 
 /// <summary>
 /// Serialized so the painter keeps its inspector setup, but every method body is empty, so no

@@ -19,5 +19,10 @@ namespace PC
 		/// Tiles per side of a generated map.
 		/// </summary>
 		public Vector2Int MapSquaresSize = new Vector2Int(64, 64);
+
+		/// <summary>
+		/// The quality level the first run starts with.
+		/// </summary>
+		public int RecommendedQualityLevel = 2;
 	}
 }

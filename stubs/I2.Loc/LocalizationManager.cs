@@ -18,6 +18,9 @@ namespace I2.Loc
         /// <summary>A flag the game reads to print each term's key next to its text.</summary>
         public static bool PrintKeyWithTranslation { get; set; }
 
+        /// <summary>The language the terms are in; the terms file holds one.</summary>
+        public static string CurrentLanguage { get; set; } = "English";
+
         /// <summary>The text of a term, or null when the term is unknown.</summary>
         public static string GetTranslation(string Term) =>
             Term != null && (Terms ??= Load()).TryGetValue(Term, out string text) ? text : null;

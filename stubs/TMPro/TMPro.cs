@@ -30,6 +30,19 @@ namespace TMPro
         }
     }
 
+    /// <summary>A font; nothing is drawn, so a dynamic font's atlas holds no glyphs to clear.</summary>
+    public class TMP_FontAsset : Object
+    {
+        public void ClearFontAssetData(bool setAtlasSizeToZero = false)
+        {
+        }
+    }
+
+    public static class TMP_Settings
+    {
+        public static TMP_FontAsset defaultFontAsset { get; set; }
+    }
+
     public class TextMeshProUGUI : TMP_Text
     {
         public override void SetLayoutDirty()

@@ -1,5 +1,6 @@
 // Stand-in for Unity UI (not rebuilt): selectables, graphics and layout marks, without drawing.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -104,17 +105,28 @@ namespace UnityEngine.UI
         [field: SerializeField]
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        [field: SerializeField]
+        public ToggleGroup group { get; set; }
 
+        /// <summary>In an active group one turned on turns the others off, and the last one on stays on unless the group allows none.</summary>
         public bool isOn
         {
             get => IsOn;
             set
             {
-                if (IsOn != value)
+                bool grouped = group && group.isActiveAndEnabled && IsActive();
+                if (IsOn == value || (grouped && !value && !group.allowSwitchOff && !group.Others(this).Any(t => t.isOn)))
                 {
-                    IsOn = value;
-                    onValueChanged.Invoke(value);
+                    return;
                 }
+
+                IsOn = value;
+                if (grouped && value)
+                {
+                    group.Others(this).ForEach(t => t.isOn = false);
+                }
+
+                onValueChanged.Invoke(value);
             }
         }
 
@@ -129,6 +141,14 @@ namespace UnityEngine.UI
                 isOn = !isOn;
             }
         }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [field: SerializeField]
+        public bool allowSwitchOff { get; set; }
+
+        internal List<Toggle> Others(Toggle toggle) => Object.FindObjectsOfType<Toggle>().Where(t => t.group == this && t != toggle).ToList();
     }
 
     public class Slider : Selectable

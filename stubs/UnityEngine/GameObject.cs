@@ -153,7 +153,10 @@ namespace UnityEngine
             }
         }
 
-        public static GameObject Find(string name) => Engine.AllObjects.OfType<GameObject>().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        /// <summary>A name with '/' is a path: each part names the parent of the next.</summary>
+        public static GameObject Find(string name) => Engine.AllObjects.OfType<GameObject>().FirstOrDefault(g => g.activeInHierarchy && IsAt(g.transform, name.Split('/')));
+
+        private static bool IsAt(Transform t, string[] path) => t && t.name == path[^1] && (path.Length == 1 || IsAt(t.parent, path[..^1]));
 
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllObjects.OfType<GameObject>().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 

@@ -133,12 +133,22 @@ namespace UnityEngine
         }
     }
 
+    public static class QualitySettings
+    {
+        private static int Level;
+
+        public static int GetQualityLevel() => Level;
+
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => Level = index;
+    }
+
     public class Camera : Behaviour
     {
     }
 
     public class AudioListener : Behaviour
     {
+        public static float volume { get; set; } = 1f;
     }
 
     public class Canvas : Behaviour

@@ -127,9 +127,9 @@ namespace Tests
         [Fact]
         public void J13_BackToMainMenuAndExit()
         {
-            string output = Game.Run(Loader, Lines(Generate, Play, new object[] { "key Escape", "click MainMenuButton", "wait 20",
+            Game.Run(Loader, Lines(Generate, Play, new object[] { "key Escape", "click MainMenuButton", "wait 20",
                 (Action)(() => Assert.DoesNotContain(new[] { "PCGame", "PCWorld", "PCUI", "PCLevelGenerator" }, IsLoaded)) }));
-            Assert.Contains("Scene 'PCMainMenu_New' couldn't be loaded", output);
+            Assert.True(IsLoaded("PCMainMenu_New"));
             Assert.Empty(GameManager.GetRoots());
 
             Game.Run(Loader, Lines(Generate, Play, new object[] { "key Escape", "click ExitButton", "wait 20", "screen" }));
@@ -146,7 +146,7 @@ namespace Tests
             string output = Game.RunIn(data, Loader, "wait 5", "click LoadButton", "wait 200", "screen", "key Return", "wait 2", "key Escape", "wait 5");
             Assert.Contains("screen: text LoadingErrorPrompt \"The save can't be loaded. Press Esc to go back.\"", output);
             Assert.DoesNotContain("Hiding Loading Screen", output);
-            Assert.Contains("Scene 'PCMainMenu_New' couldn't be loaded", output);
+            Assert.True(IsLoaded("PCMainMenu_New"));
             Assert.Empty(GameManager.GetRoots());
         }
 

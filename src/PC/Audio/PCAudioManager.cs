@@ -10,6 +10,11 @@ namespace PC.Audio
     {
         private GameObject SoundSystem;
 
+        /// <summary>
+        /// The saved master volume (0 to 1) is the listener's; with no mixer there are no other groups.
+        /// </summary>
+        public void LoadAllGroupsVolumesFromUserPrefs() => AudioListener.volume = PlayerPrefs.GetFloat("Volume_Master", 1f);
+
         public void LaunchAudio()
         {
             if (!SoundSystem)

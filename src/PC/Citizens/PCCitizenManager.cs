@@ -19,7 +19,33 @@ namespace PC.Citizens
         /// </summary>
         public PCCitizenInfluenceManager InfluenceManager => GameManager.GetRoot(typeof(PCCitizenInfluenceManager)) as PCCitizenInfluenceManager;
 
+        public PCCitizenIdeologyAssetSet CitizenIdeologySet;
+        [SerializeField] private List<PCCitizenTribeAsset> StartingTribes = new List<PCCitizenTribeAsset>();
+
+        /// <summary>
+        /// The tribe a new game starts with, chosen in the new-game setup.
+        /// </summary>
+        public PCCitizenTribeAsset SelectedStartingTribe { get; set; }
+
+        public IEnumerable<PCCitizenTribeAsset> GetStartingTribes() => StartingTribes;
+
         public List<PCCitizenTribe> GetTribes() => State.Tribes;
+
+        /// <summary>
+        /// A new game starts with the selected starting tribe, if one was chosen.
+        /// </summary>
+        public override void Initialize()
+        {
+            if (!SelectedStartingTribe)
+            {
+                return;
+            }
+
+            var tribe = GenericFactory.Create<PCCitizenTribe>(State);
+            tribe.Asset = SelectedStartingTribe;
+            State.Tribes.Add(tribe);
+            State.CumulativeTribes.Add(SelectedStartingTribe.Data.ID);
+        }
 
         /// <summary>
         /// Links the tribes' leaders to their actors; there are no leaders yet.

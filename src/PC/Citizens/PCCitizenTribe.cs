@@ -14,6 +14,8 @@ namespace PC.Citizens
         public static readonly HashSet<string> CitizensList = new HashSet<string>();
 
         public static void ClearCitizensList() => CitizensList.Clear();
+
+        public PCCitizenTribeAsset Asset;
     }
 
     public enum EIdeologyType

@@ -16,9 +16,17 @@ namespace PC.Mods
         public class ModData
         {
             public string Name;
+            public string Description;
+
+            /// <summary>
+            /// The Steam Workshop item and its preview; 0 and null for a mod installed by hand.
+            /// </summary>
+            public Sprite Icon;
+            public ulong SteamId;
         }
 
         private const char Separator = ';';
+        private const string DescriptionFile = "description.txt";
 
         public static PCModsManager Instance { get; private set; }
 
@@ -35,6 +43,27 @@ namespace PC.Mods
             ActiveMods = new List<ModData>(ModsToActivate);
             Debug.Log("Active mods: [" + GenerateModsSaveData() + "]");
         }
+
+        /// <summary>
+        /// The installed mods: a folder each, with a plain description file.
+        /// </summary>
+        public List<ModData> ListMods() => Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Mods")).GetDirectories().OrderBy(mod => mod.Name).Select(mod => new ModData
+        {
+            Name = mod.Name,
+            Description = mod.GetFiles(DescriptionFile).Select(file => File.ReadAllText(file.FullName).Trim()).FirstOrDefault() ?? "",
+        }).ToList();
+
+        public bool IsModSetToActivate(string name) => ModsToActivate.Any(m => m.Name == name);
+
+        public void SetModToActivate(string name, ulong steamId, string description)
+        {
+            if (!IsModSetToActivate(name))
+            {
+                ModsToActivate.Add(new ModData { Name = name, SteamId = steamId, Description = description });
+            }
+        }
+
+        public void RemoveModToActivate(string name) => ModsToActivate.RemoveAll(m => m.Name == name);
 
         public string GenerateModsSaveData() => string.Join(Separator, ActiveMods.Select(m => m.Name));
 

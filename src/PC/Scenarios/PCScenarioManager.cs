@@ -18,6 +18,12 @@ namespace PC.Scenarios
         [SerializeField] private PCScenarioAssetSet ScenarioAssetSet;
         [Inject] private VMBuildData BuildData;
         [Inject] private PCTelemetryManager TelemetryManager;
+        [SerializeField] private DifficultyLevel Difficulty = new DifficultyLevel();
+
+        /// <summary>
+        /// The difficulty chosen for the next game.
+        /// </summary>
+        public DifficultyLevel SetDifficultyLevel => Difficulty;
 
         public PCScenarioInstance ScenarioToRun => State ? State.ScenarioToRun : null;
 

@@ -94,8 +94,7 @@ namespace PC.UI
 
 		public void ContinueButtonHandler()
 		{
-			// A null LatestSaveId passes this check.
-			if (LatestSaveId != "")
+			if (!LatestSaveId.IsNullOrEmpty())
 			{
 				MainMenuWindowController.OnLoadGameButtonClick(LatestSaveId);
 			}

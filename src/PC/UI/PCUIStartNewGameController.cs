@@ -44,7 +44,7 @@ namespace PC.UI
         public void StartLevelGeneratorButtonClick()
         {
             // Only special-level scenarios pass their ID; other types pass an empty ID.
-            string specialScenarioLevelID = SetNewGameController.NewGameSettingsData.ScenarioAsset.Data.ScenerioType == PCDataScenariosTuple.EScenerioType.SpecialLevel
+            string specialScenarioLevelID = SetNewGameController.NewGameSettingsData.ScenarioAsset.Data.ScenerioType == PCDataScenariosTuple.EScenerioType.SPECIAL_SCENARIO
                 ? SetNewGameController.NewGameSettingsData.ScenarioAsset.Data.ID
                 : "";
             // Null if no ruleset matches the scenario's MapRuleset ID.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PC.Citizens;
-using PC.Conditions;
 using PC.Extensions;
 using UnityEngine;
 using UnityEngine.Events;
@@ -25,11 +24,8 @@ namespace PC.ViewModels
         [MVVMBiding]
         public string TribeDescription => Model.TribeDescriptionKey.GetTranslationFromId();
         
-        /// <summary>
-        /// Reads TribeDescriptionKey, so it returns the same text as TribeDescription.
-        /// </summary>
         [MVVMBiding]
-        public string TribeIdeologyDescription => Model.TribeDescriptionKey.GetTranslationFromId();
+        public string TribeIdeologyDescription => Model.TribeIdeologyDescriptionKey.GetTranslationFromId();
         
         public PCCitizenTribeAssetModel ThisTribeAsset => Model;
 

@@ -3,7 +3,6 @@ using Zenject;
 using PC.Extensions;
 using PC.Scenarios;
 using PC.PCInput;
-using UI.View.PauseMenu;
 using VM;
 using VM.UI;
 using TMPro;

@@ -2,7 +2,6 @@ using PC.Actors;
 using PC.Extensions;
 using PC.Mods;
 using PC.PCInput;
-using PC.Prompts;
 using VM.MVVM;
 using System.Collections;
 using System.Collections.Generic;

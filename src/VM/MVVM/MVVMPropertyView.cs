@@ -13,7 +13,8 @@ namespace VM.MVVM
     /// Shows one [MVVMBiding] property of ViewModel, read when enabled and at each change event:
     /// a string in this object's TMP text, a Sprite in its Image, a bool in its Toggle or as Target's
     /// active flag, a list as one ElementPrefab per item under Container, any other object by
-    /// Child.Set(value).
+    /// Child.Set(value). A list element is named after ElementPrefab and the item's ElementIdPath
+    /// (members joined by '.'), when given.
     /// </summary>
     public class MVVMPropertyView : MonoBehaviour
     {
@@ -23,6 +24,7 @@ namespace VM.MVVM
         public MVVMViewModel ElementPrefab;
         public Transform Container;
         public MVVMViewModel Child;
+        public string ElementIdPath;
 
         private readonly List<MVVMViewModel> Elements = new List<MVVMViewModel>();
         private PropertyInfo Property;
@@ -117,6 +119,12 @@ namespace VM.MVVM
                 }
 
                 SetModel(Elements[i], items[i]);
+                if (!string.IsNullOrEmpty(ElementIdPath))
+                {
+                    Elements[i].name = ElementPrefab.name + "_" + ElementIdPath.Split('.').Aggregate(items[i], (item, member) =>
+                        item.GetType().GetProperty(member)?.GetValue(item) ?? item.GetType().GetField(member)?.GetValue(item));
+                }
+
                 PropertyInfo isLast = Elements[i].GetType().GetProperty("IsLastCollectionElement");
                 if (isLast != null && isLast.PropertyType == typeof(bool) && isLast.CanWrite)
                 {
