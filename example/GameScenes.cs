@@ -36,6 +36,12 @@ namespace Example
             Text("Title", pause.transform, "Paused");
             Button("MainMenuButton", pause.transform, "Main menu", pause.LoadMainMenu);
             Button("ExitButton", pause.transform, "Exit", pause.ExitGame);
+            var ui = Add<PCUIController>("UIController");
+            var hud = Make("Hud", ui.transform);
+            var table = Add<PCDebugTribeDynamicTableView>("DebugTribeDynamicTableView", hud.transform);
+            Set(table, "TableText", Text("TableText", table.transform, ""));
+            Set(ui, "Hud", hud);
+            Set(ui, "DebugTribeDynamicTableView", table);
         }
 
         /// <summary>A terrain scene: the terrain of that width and its grid.</summary>

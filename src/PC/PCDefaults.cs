@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using PC.Mods;
 using UnityEngine;
 
@@ -24,5 +26,18 @@ namespace PC
 		/// The quality level the first run starts with.
 		/// </summary>
 		public int RecommendedQualityLevel = 2;
+
+		/// <summary>
+		/// Size ranges (max exclusive) of groups of immigrants and travelers.
+		/// </summary>
+		public List<Vector2Int> ImmigrantsGroupsSizes = new List<Vector2Int>();
+
+		public PCDataDefaultsTuple Data;
+	}
+
+	[Serializable]
+	public class PCDataDefaultsTuple
+	{
+		public int MaxTribesInCommunity;
 	}
 }

@@ -107,7 +107,7 @@ namespace Tests
                 + "(.|\n)*Field \"1\"(.|\n)*IdeologyDescription \"Ordered old ways.\"\n.*FullName \"Radical Dominion\"(.|\n)*TribeLeaderName \"Oren\"\n.*\"Chief of the Ironhold\""
                 + "(.|\n)*TraitName \"Devout \\(Leader\\)\"", output);
             Assert.Equal(("Arid", 77, "Ironhold"), (Generator.CurrentMapRulesetAsset.Data.ID, Generator.CurrentBaseSeed,
-                Asset<PCCitizenManager>("Managers/PCCitizenManager").GetTribes().Single().Asset.Data.ID));
+                Asset<PCCitizenManager>("Managers/PCCitizenManager").GetActiveTribes().Single().Asset.Data.ID));
             DifficultyLevel difficulty = Asset<PCScenarioManager>("Managers/PCScenarioManager").SetDifficultyLevel;
             Assert.Equal(new[] { 1, 3, 2, 3 }, Enum.GetValues<DifficultyLevel.CategoryType>().Select(difficulty.DifficultyLevelForCategory));
             Assert.True(VMUserPrefsManager.GetValue(PC.PCUserPrefsKeys.OnboardingSkippedKey));

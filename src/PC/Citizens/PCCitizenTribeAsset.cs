@@ -11,6 +11,11 @@ namespace PC.Citizens
         public string NameKey;
         public string DescriptionKey;
         public string DefaultLeader;
+
+        /// <summary>
+        /// Leaders besides the default one the tribe can choose from.
+        /// </summary>
+        public List<string> LeadersPool = new List<string>();
         public List<string> TraitsList = new List<string>();
 
         /// <summary>
