@@ -31,7 +31,7 @@ namespace PC
 	{
 		protected TState State;
 
-		public TState PreInitialize() => State = GenericFactory.Create<TState>(this);
+		public virtual TState PreInitialize() => State = GenericFactory.Create<TState>(this);
 
 		public TState GetState() => State;
 	}

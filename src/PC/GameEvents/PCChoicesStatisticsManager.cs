@@ -20,7 +20,29 @@ namespace PC.GameEvents
 
         public List<EIdeologyCombinationType> GetMostSupportedIdeologyCombination() => MostSupported(IdeologyCombinationChoices);
 
+        public bool IsMostSupportedIdeology(EIdeologyType type) => GetMostSupportedIdeology().Contains(type);
+
+        public int GetChoicesValueForIdeology(EIdeologyType type) => IdeologyChoices.GetValueOrDefault(type);
+
+        public bool IsMostSupportedIdeologyCombination(EIdeologyCombinationType combination) => GetMostSupportedIdeologyCombination().Contains(combination);
+
+        public int GetChoicesValueForIdeologyCombination(EIdeologyCombinationType combination) => IdeologyCombinationChoices.GetValueOrDefault(combination);
+
+        /// <summary>
+        /// One choice for the combination and one for each of its ideologies: the main one it is
+        /// named after, and Autocracy for Authoritarianism or Liberty for Libertarianism.
+        /// </summary>
+        public void RecordSuggestionIdeologyCombination(EIdeologyCombinationType combination)
+        {
+            string[] parts = combination.ToString().Split('_');
+            Count(IdeologyCombinationChoices, combination);
+            Count(IdeologyChoices, Enum.Parse<EIdeologyType>(parts[0]));
+            Count(IdeologyChoices, parts[1] == "Authoritarianism" ? EIdeologyType.Autocracy : EIdeologyType.Liberty);
+        }
+
         public static string ConvertEnumListToString<T>(List<T> values) where T : Enum => string.Join(",", values);
+
+        private static void Count<T>(Dictionary<T, int> choices, T key) => choices[key] = choices.GetValueOrDefault(key) + 1;
 
         private static List<T> MostSupported<T>(Dictionary<T, int> choices)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using VM;
 
@@ -38,6 +39,11 @@ namespace PC.Scenarios
         public bool ShowInScenarioLoader;
         public bool OnlyInDevelopmentBuild;
         public bool AchievementsLocked;
+
+        /// <summary>
+        /// The ids of the quests a game of this scenario starts past.
+        /// </summary>
+        public List<string> SkippedQuests = new List<string>();
     }
 
     [CreateAssetMenu(menuName = "PC/Scenarios/ScenarioSet", fileName = "PCScenarioAssetSet")]

@@ -51,10 +51,16 @@ namespace PC.Scenarios
         }
 
         /// <summary>
-        /// The scenario's start effects on the tribes and the quests it skips; none are defined yet.
+        /// The scenario's start effects: the quests it skips count as completed, with their
+        /// completion effects.
         /// </summary>
         public virtual void ExecuteEffects(List<PCCitizenTribe> tribes, List<PCQuest> skippedQuests)
         {
+            foreach (PCQuest quest in skippedQuests)
+            {
+                Debug.Log("Scenario " + ScenarioToRun.Asset.Data.ID + " skips quest " + quest.GetId());
+                quest.Complete();
+            }
         }
 
         public void SetGameSettingsStateInTelemetry()
