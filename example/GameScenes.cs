@@ -1,10 +1,13 @@
+using CLI;
 using PC;
 using PC.Installers;
 using PC.LevelGenerator;
 using PC.TerrainGrid;
 using PC.UI;
 using PC.WorldView;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using static Example.SceneKit;
 
@@ -19,6 +22,20 @@ namespace Example
             Add<PCMainSceneInitializer>("MainSceneInitializer");
             Add<PCWindowTransitionEffect>("WindowTransitionEffect");
             Add<PCTerrainGridSelectionController>("TerrainGridSelection");
+            var console = Make("Console");
+            console.AddComponent<CLIManager>();
+            console.SetActive(false);
+            var commands = Add<PCConsoleCommands>("ConsoleCommands");
+            commands.OnGameReadyToPlayEvent = new UnityEvent();
+            UnityEventTools.AddBoolPersistentListener(commands.OnGameReadyToPlayEvent, console.SetActive, true);
+        }
+
+        /// <summary>A debug layout: its controller writes its mode's list on ListText.</summary>
+        public static void DebugList<T>() where T : MonoBehaviour
+        {
+            Context();
+            var debug = Add<T>(typeof(T).Name);
+            Set(debug, "ListText", Text("ListText", debug.transform, ""));
         }
 
         public static void World()

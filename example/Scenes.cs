@@ -24,6 +24,11 @@ namespace Example
             {
                 Engine.RegisterScene("PCMapSquare_" + square, () => GameScenes.MapSquare(square));
             }
+
+            Engine.RegisterScene("PCGraphicSettings", () => SceneKit.Text("Title", null, "Graphic settings"));
+            Engine.RegisterScene("PCTestEventsDebugUI", GameScenes.DebugList<PC.GameEvents.PCGameDebugEventsController>);
+            Engine.RegisterScene("PCDebugLogisticRequestsUI", GameScenes.DebugList<PC.Logistics.PCGameDebugLogisticRequestsController>);
+            Engine.RegisterScene("PCTestUIIcons", () => SceneKit.Text("Title", null, "UI icons"));
         }
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    /// <summary>The <c>screen</c> line: the active UI of every loaded scene, in hierarchy order.</summary>
+    /// <summary>The <c>screen</c> line: the active UI of every loaded scene, then of DontDestroyOnLoad, in hierarchy order.</summary>
     internal static class ScreenDump
     {
         public static void Print()
@@ -18,6 +18,11 @@ namespace Example
                 {
                     Walk(root);
                 }
+            }
+
+            foreach (GameObject root in SceneData.DontDestroy.Roots)
+            {
+                Walk(root);
             }
         }
 

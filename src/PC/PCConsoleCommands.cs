@@ -4,7 +4,6 @@ using System.Linq;
 using CalcEngine;
 using CLI;
 using I2.Loc;
-using JH.ROP;
 using PC.Achievements;
 using PC.Audio;
 using PC.Citizens;
@@ -290,17 +289,15 @@ namespace PC
         [ConsoleCommand("Resources")]
         public void SetInfluence(int newValue)
         {
+            if (newValue < 0 || newValue > 100)
+            {
+                CLIManager.Log(
+                    "value need to be in range 0-100");
+                return;
+            }
+
             LogAction(() =>
                 {
-                    // Values outside 0..100 are rejected inside the action, but the success
-                    // message is still logged afterwards.
-                    if (newValue < 0 || newValue > 100)
-                    {
-                        CLIManager.Log(
-                            "value need to be in range 0-100");
-                        return;
-                    }
-
                     // Influence is only changed through AddInfluence, so the target is reached by
                     // adding the difference from the current value. For example, current 30 and
                     // target 70 adds 40, and current 80 and target 20 adds -60.
@@ -390,11 +387,10 @@ namespace PC
                 return;
             }
 
-            // A non-replenishable deposit only logs here. Execution continues and the rates are
-            // still rewritten.
             if (!resouceDepositInstance.IsReplenishable)
             {
                 CLIManager.Log("Resource is not replenishable");
+                return;
             }
 
             var oldTickDepositReplenishRateData = resouceDepositInstance.ResourceDeposit.Asset.Data.DepositReplenishRate;
@@ -726,8 +722,7 @@ namespace PC
         {
             var randomGroupSizeRange = Defaults.ImmigrantsGroupsSizes.GetRandomElement();
             var groupSize = UnityEngine.Random.Range(randomGroupSizeRange.x, randomGroupSizeRange.y);
-            // The group size computed above is not passed to EmergeTribe.
-            CitizenManager.GetState().EmergeTribe(out _);
+            CitizenManager.GetState().EmergeTribe(groupSize, out _);
         }
 
         [ConsoleCommand("Tribes")]
@@ -1297,7 +1292,7 @@ namespace PC
             if (immigrationHandler)
             {
                 immigrationHandler.CONSOLE_RequestDefinedWave(waveId);
-                CLIManager.Log("Search time was skipped");
+                CLIManager.Log($"Radio is set to Defined Wave {waveId} Request");
             }
         }
 
@@ -1873,6 +1868,7 @@ namespace PC
             // Flips a global flag in I2 Localization.
             LocalizationManager.PrintKeyWithTranslation = !LocalizationManager.PrintKeyWithTranslation;
             var allViewModels = FindObjectsOfType<MVVMViewModel>().ToList();
+            allViewModels.ForEach(viewModel => viewModel.InvokeEventModelViewChanged());
         }
 
         private void RemoveLock(string id)
@@ -1881,7 +1877,7 @@ namespace PC
             // removed.
             if (!Enum.TryParse(id, out PCContentLockManagerState.EContentLockType lockName))
             {
-                Debug.LogWarningFormat("Unknown content lock type: {0}!", lockName);
+                Debug.LogWarningFormat("Unknown content lock type: {0}!", id);
                 return;
             }
 
@@ -2010,11 +2006,10 @@ namespace PC
         public void UpgradeFirstEncampmentToWarehouse()
         {
             var storages = BuildingManager.GetState().CreatedStructures.StorageBuildingInstances.ToList();
-            // The encampment is added after the storage buildings, so it is only upgraded when no
-            // storage building exists.
+            // The encampment goes before the storage buildings, so it is upgraded first.
             if (BuildingManager.GetState().CreatedStructures.EncampmentInstance)
             {
-                storages.Add(BuildingManager.GetState().CreatedStructures.EncampmentInstance);
+                storages.Insert(0, BuildingManager.GetState().CreatedStructures.EncampmentInstance);
             }
 
             if (storages.Count > 0)
@@ -2093,14 +2088,14 @@ namespace PC
         [ConsoleCommand("Other")]
         public void ClearAllAchievements()
         {
-            LogAction(() => { AchievementsManager.ClearAll(); }, "Achievements unlocked.");
+            LogAction(() => { AchievementsManager.ClearAll(); }, "Achievements cleared.");
         }
 
         [ConsoleCommand("Other")]
         public void ClearAchievementsWithId(string id)
         {
             LogAction(() => { AchievementsManager.ClearAchievement(id); },
-                "Achievement with id " + id + " unlocked.");
+                "Achievement with id " + id + " cleared.");
         }
 
         [ConsoleCommand("Other")]

@@ -1,6 +1,8 @@
 using PC.Buildings;
+using PC.Logistics;
 using UnityEngine;
 using VM;
+using Zenject;
 
 namespace PC
 {
@@ -9,8 +11,11 @@ namespace PC
 	/// </summary>
 	public class PCConstructionProductionCycleCommand : VMSerializableScriptableObject
 	{
+		[Inject] private PCExecutorsManager ExecutorsManager;
+
 		public PCBuildingInstance BuildingInstance;
 		public int TicksLeft;
+		public PCLogisticRequestExecutor Executor;
 
 		/// <summary>
 		/// Instant construction does the work at once.
@@ -27,6 +32,7 @@ namespace PC
 		{
 			TicksLeft = 0;
 			BuildingInstance.Construction = null;
+			ExecutorsManager.Finish(Executor);
 			Debug.Log(BuildingInstance.Building.GetAssetID() + " was built");
 		}
 	}

@@ -47,6 +47,17 @@ namespace Steamworks
             return StoreStats();
         }
 
+        /// <summary>Resets the stats; with <paramref name="bAchievementsToo"/> every achievement is cleared too.</summary>
+        public static bool ResetAllStats(bool bAchievementsToo)
+        {
+            if (bAchievementsToo)
+            {
+                Achievements.Clear();
+            }
+
+            return StoreStats();
+        }
+
         public static bool GetAchievement(string name, out bool achieved)
         {
             achieved = Achievements.Contains(name);

@@ -19,6 +19,9 @@ namespace Tests
         /// <summary>A key past the prompt, then a second of play.</summary>
         public static readonly object[] Play = { "key Return", "wait 60" };
 
+        /// <summary>From the scenario loader: the default game, past its prompt, with the console up.</summary>
+        public static readonly object[] DefaultGame = { "wait 5", "click StartButton", "wait 250", "key Return", "wait 30" };
+
         public static object[] Lines(params object[][] parts) => parts.SelectMany(p => p).ToArray();
 
         public static T Asset<T>(string path) where T : UnityEngine.Object => Resources.Load<T>(path);

@@ -23,5 +23,18 @@ namespace PC.Achievements
             SteamUserStats.SetAchievement(id);
             Debug.Log("Achievement unlocked: " + id);
         }
+
+        public void ClearAll()
+        {
+            SteamUserStats.ResetAllStats(true);
+            Debug.Log("All achievements cleared");
+        }
+
+        public void ClearAchievement(string id)
+        {
+            SteamUserStats.ClearAchievement(id);
+            SteamUserStats.StoreStats();
+            Debug.Log("Achievement cleared: " + id);
+        }
     }
 }

@@ -15,6 +15,7 @@ namespace PC.Buildings
 
         [Inject] private PCBuildingManager BuildingManager;
         [Inject] private PCResourceDepositManager ResourceDepositManager;
+        [Inject] private PCExecutorsManager ExecutorsManager;
 
         public PCBuilding Building;
         public PCLogisticPoint LogisticPoint;
@@ -42,6 +43,7 @@ namespace PC.Buildings
             {
                 Construction = GenericFactory.Create<PCConstructionProductionCycleCommand>(this);
                 (Construction.BuildingInstance, Construction.TicksLeft) = (this, building.Asset.Data.ConstructionTicks);
+                Construction.Executor = ExecutorsManager.Execute(Construction);
             }
 
             AddFunctions();

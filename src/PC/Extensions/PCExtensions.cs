@@ -7,9 +7,11 @@ namespace PC.Extensions
     public static class PCExtensions
     {
         /// <summary>
-        /// The term's text, or the id itself when there is no such term.
+        /// The term's text, or the id itself when there is no such term; with the key before it
+        /// while keys are printed.
         /// </summary>
-        public static string GetTranslationFromId(this string id) => LocalizationManager.GetTranslation(id) ?? id;
+        public static string GetTranslationFromId(this string id) =>
+            (LocalizationManager.PrintKeyWithTranslation ? "[" + id + "] " : "") + (LocalizationManager.GetTranslation(id) ?? id);
 
         /// <summary>
         /// The text with each {[Name]} replaced by its parameter.

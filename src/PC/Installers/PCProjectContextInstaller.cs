@@ -3,6 +3,7 @@ using System.Reflection;
 using PC.Achievements;
 using PC.Audio;
 using PC.PCInput;
+using Plugins.UnityHeatmap.Scripts.Classes;
 using Telemetry;
 using UnityEngine;
 using VM;
@@ -52,6 +53,8 @@ namespace PC.Installers
             Container.BindInstance(telemetry);
             Container.BindInstance(services.AddComponent<PCAchievementsManager>());
             Container.BindInstance(services.AddComponent<PCAudioManager>());
+            services.AddComponent<FPSCounter>();
+            Container.BindInstance(services.AddComponent<PCFPSCounterManager>());
             var screenshots = services.AddComponent<PCScreenshotManager>();
             screenshots.MapCamera = new GameObject("MapCamera").AddComponent<Camera>();
             screenshots.MapCamera.transform.SetParent(services.transform, false);

@@ -17,7 +17,12 @@ namespace PC.SaveLoad
 
         public bool LastSaveIsAutoSave { get; set; }
 
-        public string GetQuickSaveID() => QuickSaveID;
+        /// <summary>
+        /// While on, each game keeps its quick save in a slot of its own.
+        /// </summary>
+        public bool SeparateQuickSaves { get; set; }
+
+        public string GetQuickSaveID() => SeparateQuickSaves && State ? QuickSaveID + "_" + State.CurrentGameID : QuickSaveID;
 
         public override void Initialize()
         {

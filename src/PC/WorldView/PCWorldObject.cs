@@ -48,6 +48,22 @@ namespace PC.WorldView
     {
         private static readonly HashSet<GameObject> Lockers = new HashSet<GameObject>();
 
+        public static RTS_Camera Instance { get; private set; }
+
+        /// <summary>
+        /// The zoom floor and the movement speeds at the lowest zoom.
+        /// </summary>
+        public float minCameraHeight = 10f;
+        public float defaultMinCameraHeight = 10f;
+        public float minZoom = 20f;
+        public float defaultMinZoom = 20f;
+        public float _minZoomkeyboardMovementSpeed = 20f;
+        public float _MinZoomGamepadMovementSpeed = 20f;
+        public float minZoomPanningSpeed = 10f;
+        public float minScreenEdgeMovementSpeed = 10f;
+
+        private void Awake() => Instance = this;
+
         [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
         private static void ResetStaticFieldsOnGameStart() => Lockers.Clear();
 
