@@ -7,8 +7,6 @@ namespace Example
     {
         public static void Register()
         {
-            // Builders are added per scene by the issues that bring each scene:
-            // Engine.RegisterScene("SceneName", BuildSceneName);
             Engine.RegisterScene("PCMainMenu_New", MenuScenes.MainMenu);
             Engine.RegisterScene("PCScenarioLoader", StartScenes.ScenarioLoader);
             Engine.RegisterScene("PCLoadingScreen", StartScenes.LoadingScreen);

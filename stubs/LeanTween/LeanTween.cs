@@ -36,8 +36,7 @@ public static class LeanTween
     /// <summary>Drops every tween without completing it.</summary>
     public static void cancelAll() => Tweens.Clear();
 
-    /// <summary>Drops every tween.</summary>
-    public static void reset() => Tweens.Clear();
+    public static void reset() => cancelAll();
 
     private static LTDescr Add(LTDescr tween)
     {

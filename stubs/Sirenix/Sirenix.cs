@@ -8,10 +8,6 @@ namespace Sirenix.OdinInspector
     public class SerializedMonoBehaviour : MonoBehaviour
     {
     }
-
-    public class SerializedScriptableObject : ScriptableObject
-    {
-    }
 }
 
 namespace Sirenix.Utilities

@@ -10,14 +10,12 @@ namespace Steamworks
 {
     public static class SteamAPI
     {
-        internal static bool Initialized;
-
         /// <summary>Always succeeds: the client is running.</summary>
-        public static bool Init() => Initialized = true;
+        public static bool Init() => true;
 
-        public static void Shutdown() => Initialized = false;
-
-        public static bool IsSteamRunning() => true;
+        public static void Shutdown()
+        {
+        }
     }
 
     public static class SteamUserStats
@@ -56,12 +54,6 @@ namespace Steamworks
             }
 
             return StoreStats();
-        }
-
-        public static bool GetAchievement(string name, out bool achieved)
-        {
-            achieved = Achievements.Contains(name);
-            return true;
         }
 
         /// <summary>Writes the unlocked achievements to the user's file.</summary>

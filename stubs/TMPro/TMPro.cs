@@ -69,11 +69,9 @@ namespace TMPro
         }
 
         [SerializeField]
-
         private int Value;
 
         [field: SerializeField]
-
         public List<OptionData> options { get; set; } = new List<OptionData>();
         [field: SerializeField]
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
@@ -105,11 +103,9 @@ namespace TMPro
         }
 
         [SerializeField]
-
         private string Text = "";
 
         [field: SerializeField]
-
         public int characterLimit { get; set; }
         [field: SerializeField]
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();

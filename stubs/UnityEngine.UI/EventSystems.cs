@@ -11,23 +11,12 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) => currentInputModule = eventSystem;
-
-        public EventSystem currentInputModule { get; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton
-        {
-            Left,
-            Right,
-            Middle,
-        }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public InputButton button { get; set; } = InputButton.Left;
     }
 
     public interface IEventSystemHandler

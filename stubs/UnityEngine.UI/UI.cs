@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         protected UnityAction m_OnDirtyLayoutCallback;
 
         [field: SerializeField]
-
         public Color color { get; set; } = Color.white;
         public RectTransform rectTransform => (RectTransform)transform;
 
@@ -58,7 +57,20 @@ namespace UnityEngine.UI
         [field: SerializeField]
         public bool interactable { get; set; } = true;
 
-        public virtual bool IsInteractable() => interactable;
+        /// <summary>Interactable when it is and no canvas group above it blocks interaction.</summary>
+        public virtual bool IsInteractable()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group && !group.interactable)
+                {
+                    return false;
+                }
+            }
+
+            return interactable;
+        }
 
         public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
     }
@@ -70,16 +82,9 @@ namespace UnityEngine.UI
         }
 
         [field: SerializeField]
-
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-            {
-                Press();
-            }
-        }
+        public virtual void OnPointerClick(PointerEventData eventData) => Press();
 
         public virtual void OnSubmit(BaseEventData eventData) => Press();
 
@@ -99,11 +104,9 @@ namespace UnityEngine.UI
         }
 
         [SerializeField]
-
         private bool IsOn;
 
         [field: SerializeField]
-
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         [field: SerializeField]
         public ToggleGroup group { get; set; }
@@ -158,11 +161,9 @@ namespace UnityEngine.UI
         }
 
         [SerializeField]
-
         private float Value;
 
         [field: SerializeField]
-
         public float minValue { get; set; }
         [field: SerializeField]
         public float maxValue { get; set; } = 1f;

@@ -47,6 +47,12 @@ namespace UnityEngine.StandIn
             PlayerPrefs.Values = null;
             Input.Clear();
             Time.ResetTime();
+            UI.LayoutRebuilder.Pending.Clear();
+            Shader.GlobalFloats.Clear();
+            QualitySettings.Level = 0;
+            AudioListener.volume = 1f;
+            Application.targetFrameRate = -1;
+            Application.backgroundLoadingPriority = ThreadPriority.Normal;
             QuitRequested = false;
             ResetHooks?.Invoke();
         }
@@ -121,15 +127,6 @@ namespace UnityEngine.StandIn
             }
         }
 
-        /// <summary>Runs <paramref name="frames"/> frames, stopping early once the application quits.</summary>
-        public static void Run(int frames)
-        {
-            for (int i = 0; i < frames && !QuitRequested; i++)
-            {
-                Frame();
-            }
-        }
-
         /// <summary>A keyboard key is down during the next frame.</summary>
         public static void PressKey(KeyCode key) => Input.KeysDown.Add(key);
 
@@ -151,7 +148,7 @@ namespace UnityEngine.StandIn
             var data = new PointerEventData(EventSystem.current);
             foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
             {
-                handler.OnPointerClick(data);
+                Guarded(() => handler.OnPointerClick(data));
             }
 
             return true;
@@ -163,6 +160,19 @@ namespace UnityEngine.StandIn
             component.gameObject.transform.SetParentNoNotify(null);
             component.gameObject.MoveToScene(null);
             return component;
+        }
+
+        /// <summary>Runs an engine callback; an exception is logged and the frame goes on, as in Unity.</summary>
+        internal static void Guarded(Action callback)
+        {
+            try
+            {
+                callback();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e is TargetInvocationException t ? t.InnerException : e);
+            }
         }
 
         private static void ResumeIfAlive(Coroutine c)

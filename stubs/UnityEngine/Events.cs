@@ -35,8 +35,6 @@ namespace UnityEngine.Events
         private protected readonly List<Delegate> Runtime = new List<Delegate>();
 
         public int GetPersistentEventCount() => Persistent.Count;
-        public Object GetPersistentTarget(int index) => Persistent[index].Target;
-        public string GetPersistentMethodName(int index) => Persistent[index].Method.Name;
         public void SetPersistentListenerState(int index, UnityEventCallState state) => Persistent[index].State = state;
         public void RemoveAllListeners() => Runtime.Clear();
 

@@ -15,15 +15,12 @@ namespace UnityEngine
         private bool ActiveSelf = true;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public Transform transform { get; }
         public GameObject gameObject => this;
         public bool activeSelf => ActiveSelf;
         public bool activeInHierarchy => ActiveSelf && IsInScene && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public UnityEngine.SceneManagement.Scene scene => new UnityEngine.SceneManagement.Scene(Scene);
         internal bool IsInScene => Scene != null && Scene.Loaded;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { }
 
@@ -57,7 +54,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => Components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => Components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => Components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
@@ -173,7 +169,6 @@ namespace UnityEngine
         public new string name { get => Owner.name; set => Owner.name = value; }
 
         public T GetComponent<T>() => Owner.GetComponent<T>();
-        public Component GetComponent(Type type) => Owner.GetComponent(type);
         public T[] GetComponents<T>() => Owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => Owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Owner.GetComponentsInChildren<T>(includeInactive);
@@ -205,19 +200,9 @@ namespace UnityEngine
         private Transform Parent;
         internal readonly List<Transform> Children = new List<Transform>();
 
-        public Vector3 position { get; set; }
-        public Vector3 localPosition { get => position; set => position = value; }
-        public Vector3 localScale { get; set; } = Vector3.one;
-        public int childCount => Children.Count;
         public Transform root => Parent ? Parent.root : this;
+        public Transform parent => Parent;
 
-        public Transform parent
-        {
-            get => Parent;
-            set => SetParent(value, true);
-        }
-
-        public Transform GetChild(int index) => Children[index];
         public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
@@ -300,18 +285,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float Seconds;
-        public WaitForSeconds(float seconds) => Seconds = seconds;
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float Seconds;
-        public WaitForSecondsRealtime(float seconds) => Seconds = seconds;
-    }
-
     /// <summary>A running coroutine: a stack of iterators, resumed by the frame loop.</summary>
     public sealed class Coroutine : YieldInstruction
     {
@@ -375,14 +348,6 @@ namespace UnityEngine
                         break;
                     case WaitForEndOfFrame _:
                         AtEndOfFrame = true;
-                        break;
-                    case WaitForSeconds wait:
-                        float until = Time.time + wait.Seconds;
-                        Waiting = () => Time.time >= until;
-                        break;
-                    case WaitForSecondsRealtime wait:
-                        float untilReal = Time.unscaledTime + wait.Seconds;
-                        Waiting = () => Time.unscaledTime >= untilReal;
                         break;
                 }
 

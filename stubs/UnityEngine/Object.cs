@@ -25,8 +25,6 @@ namespace UnityEngine
             Engine.AllObjects.Add(this);
         }
 
-        public int GetInstanceID() => InstanceId;
-
         public override string ToString() => IsNull(this) ? "null" : $"{name} ({GetType().FullName})";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
         public override int GetHashCode() => InstanceId;
@@ -94,17 +92,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            if (original is ScriptableObject so)
-            {
-                var copy = (ScriptableObject)so.MemberwiseClone();
-                copy.Destroyed = false;
-                Engine.AllObjects.Add(copy);
-                copy.name = so.name + "(Clone)";
-                Engine.SendMessage(copy, "Awake");
-                Engine.SendMessage(copy, "OnEnable");
-                return (T)(Object)copy;
-            }
-
             GameObject source = original is Component comp ? comp.gameObject : (GameObject)(Object)original;
             var map = new Dictionary<Object, Object>();
             GameObject clone = Clone.Hierarchy(source, map);
@@ -143,7 +130,7 @@ namespace UnityEngine
     {
         internal static GameObject Hierarchy(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name, deferLifecycle: true) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(source.name, deferLifecycle: true) { tag = source.tag };
             copy.SetActiveSelf(source.activeSelf);
             map[source] = copy;
             map[source.transform] = copy.transform;
@@ -177,7 +164,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                     {
                         yield return f;
                     }

@@ -86,7 +86,7 @@ namespace UnityEngine
                 {
                     const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                     IEnumerable<MemberInfo> members = t.GetFields(flags)
-                        .Where(f => !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                        .Where(f => !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                         .Cast<MemberInfo>()
                         .Concat(t.GetProperties(flags).Where(p => p.IsDefined(typeof(SerializeField), true) && p.GetIndexParameters().Length == 0));
                     foreach (MemberInfo member in members)

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
 
         internal static void Advance()
@@ -86,16 +85,8 @@ namespace UnityEngine
         public static bool HasKey(string key) => All.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => All.TryGetValue(key, out string v) ? int.Parse(v) : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => All.TryGetValue(key, out string v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => All.TryGetValue(key, out string v) ? v : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value.ToString());
         public static void SetFloat(string key, float value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public static void SetString(string key, string value) => Set(key, value);
-
-        public static void DeleteKey(string key)
-        {
-            All.Remove(key);
-            Save();
-        }
 
         public static void Save()
         {
@@ -117,7 +108,6 @@ namespace UnityEngine
         internal static readonly HashSet<string> ActionsDown = new HashSet<string>();
 
         public static Vector3 mousePosition { get; internal set; }
-        public static bool anyKeyDown => KeysDown.Count > 0 || ActionsDown.Count > 0;
 
         public static bool GetKeyDown(KeyCode key) => KeysDown.Contains(key);
 

@@ -91,7 +91,6 @@ namespace UnityEngine
             Operations.Remove(operation);
             operation.progress = 1f;
             operation.isDone = true;
-            operation.InvokeCompleted();
         }
 
         private static void Activate(AsyncOperation operation)
@@ -161,9 +160,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-
-        internal void InvokeCompleted() => completed?.Invoke(this);
     }
 }
 
@@ -185,7 +181,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => Data?.BuildIndex ?? -1;
         public bool isLoaded => Data != null && Data.Loaded;
         public bool isSubScene => false;
-        public int rootCount => Data?.Roots.Count() ?? 0;
 
         public bool IsValid() => Data != null;
         public GameObject[] GetRootGameObjects() => Data?.Roots.ToArray() ?? new GameObject[0];
@@ -208,8 +203,6 @@ namespace UnityEngine.SceneManagement
 
         /// <summary>Finds loaded scenes only; otherwise an invalid scene with build index -1.</summary>
         public static Scene GetSceneByName(string name) => new Scene(SceneData.LoadedScenes.FirstOrDefault(s => s.Name == name));
-
-        public static Scene GetActiveScene() => new Scene(SceneData.Active);
 
         public static bool SetActiveScene(Scene scene)
         {
@@ -236,9 +229,9 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => SceneData.Request(sceneName, LoadSceneMode.Additive, false);
 
-        internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
+        internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) => Engine.Guarded(() => sceneLoaded?.Invoke(scene, mode));
 
-        internal static void RaiseUnloaded(Scene scene) => sceneUnloaded?.Invoke(scene);
+        internal static void RaiseUnloaded(Scene scene) => Engine.Guarded(() => sceneUnloaded?.Invoke(scene));
 
         internal static void ResetEvents()
         {

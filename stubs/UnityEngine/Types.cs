@@ -3,19 +3,10 @@ using System;
 
 namespace UnityEngine
 {
-    public struct Vector2
-    {
-        public float x, y;
-        public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public override string ToString() => $"({x:F2}, {y:F2})";
-    }
-
     public struct Vector3
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public static Vector3 zero => new Vector3(0, 0, 0);
-        public static Vector3 one => new Vector3(1, 1, 1);
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
@@ -46,21 +37,14 @@ namespace UnityEngine
         public static int Max(int a, int b) => Math.Max(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     }
 
     public static class Random
     {
-        private static System.Random Source = new System.Random();
-
-        public static void InitState(int seed) => Source = new System.Random(seed);
+        private static readonly System.Random Source = new System.Random();
 
         /// <summary>Upper bound exclusive.</summary>
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : Source.Next(minInclusive, maxExclusive);
-
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)Source.NextDouble() * (maxInclusive - minInclusive);
-
-        public static float value => (float)Source.NextDouble();
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
@@ -73,7 +57,6 @@ namespace UnityEngine
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     public enum RuntimeInitializeLoadType
@@ -137,7 +120,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static int Level;
+        internal static int Level;
 
         public static int GetQualityLevel() => Level;
 
@@ -161,7 +144,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class TerrainData : Object
