@@ -28,7 +28,7 @@ namespace PC
 		/// <summary>
 		/// Subscribes the tick handler anew, as a load needs.
 		/// </summary>
-		public virtual void RebindEvents()
+		public void RebindEvents()
 		{
 			TimeManager.EventTick -= OnTick;
 			TimeManager.EventTick += OnTick;

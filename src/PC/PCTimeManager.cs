@@ -59,11 +59,16 @@ namespace PC
 		}
 
 		/// <summary>
-		/// Remembers the speed for SetBeforePauseTime; a forced pause is lifted only by a forced Play.
+		/// Remembers the running speed for SetBeforePauseTime; a forced pause is lifted only by a
+		/// forced Play.
 		/// </summary>
 		public void Pause(bool forced = false)
 		{
-			State.BeforePauseSpeed = State.Speed;
+			if (State.Speed > 0f)
+			{
+				State.BeforePauseSpeed = State.Speed;
+			}
+
 			State.Speed = 0f;
 			State.ForcedPause |= forced;
 		}
@@ -79,7 +84,13 @@ namespace PC
 			State.Speed = State.BeforePauseSpeed > 0f ? State.BeforePauseSpeed : 1f;
 		}
 
-		public void SetBeforePauseTime() => State.Speed = State.BeforePauseSpeed;
+		public void SetBeforePauseTime()
+		{
+			if (!State.ForcedPause)
+			{
+				State.Speed = State.BeforePauseSpeed;
+			}
+		}
 
 		private IEnumerator Tick()
 		{

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace PC
 {
 	/// <summary>
-	/// The starting tribes' emblem carousel; PCStartingTribesViewModel moves its selection.
+	/// The starting tribes' emblem carousel that the tribe view model refers to.
 	/// </summary>
 	public class PCUIHorizontalCarousel : MonoBehaviour
 	{

@@ -126,9 +126,9 @@ namespace Tests
             int total = 0;
             Play(null, new[] { "> SetPresetTribesDebugModeON", Act(() => Assert.True(Citizens.GetState().DebugModePresetTribes)), "> SetPresetTribesDebugModeOFF",
                     "> EncounterTravelers_DoNotAccept", "> EncounterTravelers_DoNotAccept", "> EncounterTravelers_Accept", Act(() => Assert.True((total = Total()) > 12)), "> EmergeTribe",
-                    Act(() => Assert.True(Total() == total && Citizens.GetActiveTribes().Count == 2 && Citizens.GetTribes()[2].Citizens.Count is >= 2 and < 7)), "> ArriveTribe",
-                    "> EmergeTribe", "> AddRandomTribe", Act(() => Assert.True(Total() > total && Citizens.GetActiveTribes().Count == 3)), "> AssimilateTribe 3 1", "> ExileTribe 1",
-                    "> ExileTribe 0", Act(() => Assert.True(Citizens.GetActiveTribes().Count == 2 && Drifters.PreparedToExile)) },
+                    Act(() => Assert.True(Total() == total && Citizens.GetActiveTribes().Count == 2 && Citizens.GetActiveTribes()[1].Citizens.Count is >= 2 and < 7)), "> ArriveTribe",
+                    "> EmergeTribe", "> AddRandomTribe", Act(() => Assert.True(Total() > total && Citizens.GetActiveTribes().Count == 4)), "> AssimilateTribe 3 1", "> ExileTribe 1",
+                    "> ExileTribe 0", Act(() => Assert.True(Citizens.GetActiveTribes().Count == 3 && Drifters.PreparedToExile)) },
                 "no tribe travelers", "[Warning] No tribe can join the community", "Random tribe added !", "[Error] System.ArgumentOutOfRangeException");
         }
 

@@ -66,10 +66,11 @@ namespace Tests
                 Assert.Equal((17, 0), (Drifters.Citizens.Count, arrived.Citizens.Count));
                 State.EmergeTribe(30, out var emerged);
                 Assert.Equal((1, 1, 17), (Drifters.Citizens.Count, travelers.Citizens.Count, emerged.Citizens.Count));
+                State.ArriveTribe(3, out var joined);
                 State.ArriveTribe(3, out var refused);
-                Assert.Null(refused);
+                Assert.True(joined && refused == null && Citizens.GetActiveTribes().Count == 4);
                 emerged.PrepareTribeToExile();
-            }), Day, Act(() => Assert.Equal(2, Citizens.GetActiveTribes().Count))));
+            }), Day, Act(() => Assert.Equal(3, Citizens.GetActiveTribes().Count))));
         }
 
         [Fact]

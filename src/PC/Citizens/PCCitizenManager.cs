@@ -4,6 +4,7 @@ using System.Linq;
 using PC.Actors;
 using PC.Citizens.Needs;
 using PC.Mods;
+using PC.Statistics;
 using PC.Traits;
 using UnityEngine;
 using VM;
@@ -89,7 +90,7 @@ namespace PC.Citizens
             StartSchedule();
         }
 
-        public virtual void RefreshLeadersVsActorsReferences()
+        public void RefreshLeadersVsActorsReferences()
         {
             foreach (PCCitizenLeader leader in State.Tribes.SelectMany(tribe => tribe.LeadersPool))
             {
@@ -140,12 +141,17 @@ namespace PC.Citizens
             return tribe ? AddCitizens(tribe, GetNextSemiRandomNumberOfCitizensForEncounter()) : new List<PCCitizen>();
         }
 
+        /// <summary>
+        /// A tribe of a preset that has none in the game, or the inactive tribe of a preset (not the
+        /// travelers waiting to be met), while the community has room.
+        /// </summary>
         public PCCitizenTribe TryCreateTribe(bool logRefusal)
         {
-            var assets = StartingTribes.Where(asset => !TryGetTribeById(asset.Data.ID, out _)).ToList();
+            var assets = StartingTribes.Where(asset => !TryGetTribeById(asset.Data.ID, out PCCitizenTribe tribe) || !tribe.IsActive && tribe != State.EncounterTribe).ToList();
             if (GetActiveTribes().Count < Defaults.Data.MaxTribesInCommunity && assets.Count > 0)
             {
-                return CreateTribe(State.DebugModePresetTribes ? assets[0] : assets.GetRandomElement());
+                PCCitizenTribeAsset asset = State.DebugModePresetTribes ? assets[0] : assets.GetRandomElement();
+                return TryGetTribeById(asset.Data.ID, out PCCitizenTribe inactive) ? inactive : CreateTribe(asset);
             }
 
             if (logRefusal)
@@ -204,7 +210,8 @@ namespace PC.Citizens
 
         /// <summary>
         /// Tribes prepared to exile leave at the next phase. At the rest phase, the end of a day,
-        /// diseases grow by 25 and kill at 100 unless citizens are immortal.
+        /// diseases grow by 25 and kill at 100 unless citizens are immortal, and the citizens'
+        /// mean health (100 less their disease) is sampled.
         /// </summary>
         private void OnPhase(string phase)
         {
@@ -225,6 +232,12 @@ namespace PC.Citizens
                 tribe.OnDayPassed(NeedsDataManager);
                 tribe.Citizens.Where(c => c.CitizenDiseaseManager.IsSick()).ToList().ForEach(c => c.CitizenDiseaseManager.DiseaseStatus += 25);
                 RemoveCitizens(tribe, tribe.Citizens.FindAll(c => c.CitizenDiseaseManager.DiseaseStatus >= 100 && !State.ImmortalCitizens), true);
+            }
+
+            List<PCCitizen> citizens = GetActiveTribes().SelectMany(tribe => tribe.Citizens).ToList();
+            if (citizens.Count > 0)
+            {
+                GameManager.StatisticsManager.AddValue(PCStatisticsManager.StatusticValueType.Health, (float)citizens.Average(c => 100 - c.CitizenDiseaseManager.DiseaseStatus));
             }
 
             ClusterManager.GetClusters().ForEach(cluster => cluster.ClusterDiseaseManager.OnDayPassed());

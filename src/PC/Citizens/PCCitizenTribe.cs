@@ -13,9 +13,6 @@ namespace PC.Citizens
     /// </summary>
     public class PCCitizenTribe : VMSerializableScriptableObject
     {
-        /// <summary>
-        /// The IDs of the citizens of every tribe, for lookups across tribes.
-        /// </summary>
         public static readonly HashSet<string> CitizensList = new HashSet<string>();
 
         public static void ClearCitizensList() => CitizensList.Clear();

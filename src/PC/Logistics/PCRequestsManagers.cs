@@ -1,7 +1,7 @@
 namespace PC.Logistics
 {
     /// <summary>
-    /// A queue of work requests, made fresh for every game.
+    /// The work requests of one kind, made fresh for every game.
     /// </summary>
     public abstract class PCAbstractRequestsManager : PCManager
     {

@@ -57,9 +57,9 @@ namespace PC.Quests
         /// </summary>
         public override void LateInitialize()
         {
-            foreach (string questId in ScenarioManager.ScenarioToRun ? ScenarioManager.ScenarioToRun.Asset.SkippedQuests : new List<string>())
+            foreach (PCQuest quest in State.Quests.Where(q => ScenarioManager.ScenarioToRun && ScenarioManager.ScenarioToRun.Asset.SkippedQuests.Contains(q.GetId())))
             {
-                State._SkippedQuestsById[questId] = State.Quests.Find(q => q.GetId() == questId);
+                State._SkippedQuestsById[quest.GetId()] = quest;
             }
         }
 
@@ -121,7 +121,7 @@ namespace PC.Quests
         public PCQuestData Data;
         public bool Completed;
 
-        public bool IsPromiseQuest => Data.PromiseLeader != null;
+        public bool IsPromiseQuest => !string.IsNullOrEmpty(Data.PromiseLeader);
 
         private bool IsActive => Manager.GetState().ActiveQuestInstances.Any(i => i.Quest == this);
 

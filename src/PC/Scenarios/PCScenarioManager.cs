@@ -54,7 +54,7 @@ namespace PC.Scenarios
         /// The scenario's start effects: the quests it skips count as completed, with their
         /// completion effects.
         /// </summary>
-        public virtual void ExecuteEffects(List<PCCitizenTribe> tribes, List<PCQuest> skippedQuests)
+        public void ExecuteEffects(List<PCCitizenTribe> tribes, List<PCQuest> skippedQuests)
         {
             foreach (PCQuest quest in skippedQuests)
             {

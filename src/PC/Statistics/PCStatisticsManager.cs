@@ -15,6 +15,16 @@ namespace PC.Statistics
 
         public Dictionary<StatusticValueType, List<float>> Values = new Dictionary<StatusticValueType, List<float>>();
 
+        public void AddValue(StatusticValueType type, float value)
+        {
+            if (!Values.TryGetValue(type, out List<float> samples))
+            {
+                Values[type] = samples = new List<float>();
+            }
+
+            samples.Add(value);
+        }
+
         /// <summary>
         /// The mean of the samples, 0 without any.
         /// </summary>

@@ -16,7 +16,7 @@ namespace PC.TerrainGrid
         public static PCTerrainGridController Instance { get; private set; }
 
         /// <summary>
-        /// The tile under each pointer position already raycast.
+        /// Tiles found under pointer positions; dropped when a game is disposed.
         /// </summary>
         public static Dictionary<Vector3, Vector2Int> InputRaycastResultCache;
 

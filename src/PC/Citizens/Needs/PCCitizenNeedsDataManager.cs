@@ -58,7 +58,7 @@ namespace PC.Citizens.Needs
         /// <summary>
         /// Indexes the needs data by ID; the index is not saved, so a new game and a load build it.
         /// </summary>
-        public virtual void OnGameLoaded()
+        public void OnGameLoaded()
         {
             NeedsById = Manager.GetNeeds().ToDictionary(need => need.ID);
         }
