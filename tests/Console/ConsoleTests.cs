@@ -24,14 +24,11 @@ namespace Tests
     /// <summary>The console jobs J18 to J33: commands typed as <c>&gt; Command args</c> into the default game's main scene.</summary>
     public class ConsoleTests
     {
-        private static T M<T>() where T : UnityEngine.Object => Asset<T>("Managers/" + typeof(T).Name);
         private static int Value(string id) => M<PCResourceManager>().GetResource(id).Value;
         private static PCCitizenManager Citizens => M<PCCitizenManager>();
         private static PCCitizenTribe Drifters => Citizens.GetTribes()[0];
         private static PCBuildingManagerState Buildings => M<PCBuildingManager>().GetState();
-        private static PCTerrainGridTile Tile(int x, int y) => PCTerrainGridController.Instance.GetTile(x, y);
         private static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
-        private static object Act(Action action) => action;
 
         /// <summary>Runs the default game, then the lines; asserts that the output has each expected line.</summary>
         private static string Play(string data, object[] lines, params string[] expected)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using PC;
+using PC.TerrainGrid;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -25,6 +26,14 @@ namespace Tests
         public static object[] Lines(params object[][] parts) => parts.SelectMany(p => p).ToArray();
 
         public static T Asset<T>(string path) where T : UnityEngine.Object => Resources.Load<T>(path);
+
+        /// <summary>A manager asset by its type's name.</summary>
+        public static T M<T>() where T : UnityEngine.Object => Asset<T>("Managers/" + typeof(T).Name);
+
+        /// <summary>Code run between frames, as a line of the start's input.</summary>
+        public static object Act(Action action) => action;
+
+        public static PCTerrainGridTile Tile(int x, int y) => PCTerrainGridController.Instance.GetTile(x, y);
 
         public static PCGameManager GameManager => Asset<PCGameManager>("PCGameManager");
 

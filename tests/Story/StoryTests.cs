@@ -20,9 +20,6 @@ namespace Tests
     /// <summary>The story systems the console's jobs J28 to J32 drive.</summary>
     public class StoryTests
     {
-        private static readonly object[] DefaultGame = { "wait 5", "click StartButton", "wait 250", "key Return", "wait 30" };
-
-        private static T M<T>() where T : UnityEngine.Object => Asset<T>("Managers/" + typeof(T).Name);
         private static PCGameEventsManagerState Events => M<PCGameEventsManager>().GetState();
         private static PCQuestManager Quests => M<PCQuestManager>();
         private static PCLawManager Laws => M<PCLawManager>();
@@ -31,7 +28,6 @@ namespace Tests
         private static PCResource Resource(string id) => M<PCResourceManager>().GetResource(id);
         private static PCQuest Quest(string id) => Quests.GetState().Quests.Single(q => q.GetId() == id);
         private static string Top(PCCitizenLeader leader) => Quests.GetLeadersHighestPriorityAvailableQuestData(leader, PromiseQuestType.MainChain)?.Quest.GetId();
-        private static object Act(Action action) => action;
 
         [Fact]
         public void J28_EventsReportUnmetConditionsAndPickDueOnes()

@@ -12,17 +12,13 @@ namespace Tests
     /// <summary>The world model of the console's jobs J20, J21 and J27, driven as their commands drive it.</summary>
     public class WorldTests
     {
-        private static readonly object[] DefaultGame = { "wait 5", "click StartButton", "wait 250", "key Return", "wait 30" };
-
         private static PCResourceManager Resources => Asset<PCResourceManager>("Managers/PCResourceManager");
         private static PCResourceDepositManager Deposits => Asset<PCResourceDepositManager>("Managers/PCResourceDepositManager");
         private static PCBuildingManagerState Buildings => Asset<PCBuildingManager>("Managers/PCBuildingManager").GetState();
-        private static PCTerrainGridTile Tile(int x, int y) => PCTerrainGridController.Instance.GetTile(x, y);
         private static PCTerrainGridSelectionController Selection => UnityEngine.Object.FindObjectOfType<PCTerrainGridSelectionController>();
         private static PCResourceDepositInstance Spring => Tile(60, 66).Content.GetResource();
         private static int Value(string id) => Resources.GetResource(id).Value;
         private static int Amount(PCResourceDepositInstance deposit, string id) => deposit.ResourceDepositsCollection.GetValueByResourceData().Single(a => a.Key.GetId() == id).Value;
-        private static object Act(Action action) => action;
 
         [Fact]
         public void J20_ResourcesRefuseUnknownIdsAndSkipLockedOnes()
