@@ -33,8 +33,11 @@ namespace Tests
             Assert.Equal(new[] { "PCGame", "PCMapSquare_Canyon", "PCMapSquare_Dunes", "PCLevelGenerator", "PCWorld", "PCUI" }.OrderBy(s => s),
                 ScenesStarted(output).OrderBy(s => s));
 
-            Assert.Contains("PCTerrain_Default", ScenesStarted(Game.Run(Loader, "wait 5", "click StartButton", "wait 200")));
-            Assert.Contains("PCArtGym", ScenesStarted(Game.Run(Loader, "wait 5", "click ArtGymButton", "wait 200")));
+            foreach ((string button, string scene) in new[] { ("StartButton", "PCTerrain_Default"), ("ArtGymButton", "PCArtGym") })
+            {
+                Assert.Single(ScenesStarted(Game.Run(Loader, "wait 5", "click " + button, "click " + button, "wait 200")), scene);
+            }
+
             Assert.Contains("PCPrologue", ScenesStarted(Game.Run(Loader, "wait 5", "click ScenarioButton_Prologue", "wait 200")));
             Assert.DoesNotContain("ScenarioButton_DevTest", Game.Run("PCScenarioLoader", "wait 5", "screen"));
         }

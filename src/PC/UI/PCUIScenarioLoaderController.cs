@@ -210,6 +210,10 @@ namespace PC.UI
             LoadButton.interactable  = false;
             LoadButton.onClick.RemoveListener(OnLoad);
             LevelGeneratorSeedInputField.onDeselect.RemoveListener(ValidateSeed);
+            StartButton.interactable = false;
+            StartButton.onClick.RemoveListener(OnDefaultStart);
+            ArtGymButton.interactable = false;
+            ArtGymButton.onClick.RemoveListener(OnArtGymStart);
             
             LevelGeneratorButton.interactable = false;
             LevelGeneratorPanel.interactable = false;
