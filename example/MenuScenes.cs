@@ -137,16 +137,14 @@ namespace Example
                 ("TribeEmblemSelectionCarouselObject", carousel.gameObject));
             AddPersistentListener(newGameButton.onClick, tribes.SetDefaultTribeAndInvokeTribeSelect);
 
-            // The scene holds no settings data: the window starts this scenario and seed.
-            (setNewGame.NewGameSettingsData.ScenarioAsset, setNewGame.NewGameSettingsData.Seed) = (Asset<PCScenarioAsset>("Scenarios/Sandbox"), 42);
             var start = Add<PCUIStartNewGameController>("StartNewGameWindow", root);
             Link(start, setNewGame, window);
             Fill(start, ("LevelGeneratorManager", levelGenerator), ("EventWindowClosed", new UnityEvent()));
             Set(setNewGame, "LevelGeneratorManager", levelGenerator);
-            AddPersistentListener(start.EventWindowClosed, start.Hide);
+            AddBoolPersistentListener(start.EventWindowClosed, start.gameObject.SetActive, false);
             Button("StartLevelGeneratorButton", start.transform, "Start", start.StartLevelGeneratorButtonClick);
             start.gameObject.SetActive(false);
-            AddBoolPersistentListener(Button("StartNewGameButton", root, "Quick start").onClick, start.gameObject.SetActive, true);
+            AddBoolPersistentListener(Button("StartNewGameButton", root, "Quick start", setup.FillNewGameSettings).onClick, start.gameObject.SetActive, true);
             return Button("AcceptButton", root, "Accept", setup.AcceptChoice);
         }
 

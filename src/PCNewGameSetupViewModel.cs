@@ -115,21 +115,26 @@ public class PCNewGameSetupViewModel : MVVMViewModel
         return true;
     }
 
+    public void AcceptChoice()
+    {
+        FillNewGameSettings();
+
+        // Listeners run before StartGame, while this view is still in its pre-start state.
+        EventDifficultylevelSet?.Invoke();
+        SetNewGameController.StartGame();
+    }
+
     /// <summary>
     /// The difficulty is saved into the scenario manager first, then copied from there into the
     /// settings, so both hold the same value before StartGame runs.
     /// </summary>
-    public void AcceptChoice()
+    public void FillNewGameSettings()
     {
         DifficultyLevelTableViewModel.SaveCurrentDifficultyLevelTo(ScenarioManager.SetDifficultyLevel);
         SetNewGameController.NewGameSettingsData.DifficultyLevel = ScenarioManager.SetDifficultyLevel;
         SetNewGameController.NewGameSettingsData.Seed = LevelGeneratorSeedInputFieldViewModel.GetCurrentSeed();
         SetNewGameController.NewGameSettingsData.ScenarioAsset = ScenarioDropdownViewModel.GetCurrentScenario();
         SetNewGameController.NewGameSettingsData.ShowPrologue = IsPrologueToggle.isOn;
-
-        // Listeners run before StartGame, while this view is still in its pre-start state.
-        EventDifficultylevelSet?.Invoke();
-        SetNewGameController.StartGame();
     }
 
     

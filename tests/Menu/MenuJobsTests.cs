@@ -114,11 +114,13 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_StartNewGameWindowStartsWithoutIntroAndClosesOnPause()
+        public void J6_StartNewGameWindowStartsTheChosenGameWithoutIntroAndClosesOnPause()
         {
-            Game.Run("", Menu("click NewGameButton", "click StartNewGameButton", "key Escape", (Action)(() => Assert.False(GameObject.Find("StartNewGameWindow"))),
-                "click StartNewGameButton", "click StartLevelGeneratorButton", "wait 250"));
-            Assert.Equal(("Temperate", 42, false), (Generator.CurrentMapRulesetAsset.Data.ID, Generator.CurrentBaseSeed, Intro));
+            Game.Run("--development", Menu("click NewGameButton", "click TribeTile_Keepers", "type LevelGeneratorSeedInputField 555", "click IsPrologueToggle",
+                "choose LevelGeneratorDropdown 2", "click StartNewGameButton", "key Escape", "click StartNewGameButton", "key Escape",
+                (Action)(() => Assert.False(GameObject.Find("StartNewGameWindow"))), "click StartNewGameButton", "click StartLevelGeneratorButton", "wait 250"));
+            Assert.Equal(("Arid", 555, false, "Keepers"), (Generator.CurrentMapRulesetAsset.Data.ID, Generator.CurrentBaseSeed, Intro,
+                Asset<PCCitizenManager>("Managers/PCCitizenManager").GetActiveTribes().Single().Asset.Data.ID));
         }
 
         [Fact]
