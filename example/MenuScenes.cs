@@ -120,6 +120,10 @@ namespace Example
             var carousel = Add<PCUIHorizontalCarousel>("Carousel", tribes.transform);
             Button("PreviousTribeButton", carousel.transform, "<", tribes.SetPreviousStartingTribe);
             Button("NextTribeButton", carousel.transform, ">", tribes.SetNextStartingTribe);
+            var pointer = carousel.gameObject.AddComponent<EventTrigger>();
+            pointer.triggers.AddRange(new[] { EventTriggerType.PointerEnter, EventTriggerType.PointerExit }.Select(id => new EventTrigger.Entry { eventID = id }));
+            AddVoidPersistentListener(pointer.triggers[0].callback, tribes.OnCarouselPointerEnter);
+            AddVoidPersistentListener(pointer.triggers[1].callback, tribes.OnCarouselPointerExit);
             var collection = Add<PCStartingTribesCollectionViewModel>("StartingTribesCollectionViewModel", tribes.transform);
             var tile = Add<PCCitizenTribeAssetViewModel>("TribeTile");
             Bind(tile, tile.transform);

@@ -83,6 +83,13 @@ namespace Example
                     }
 
                     return 1;
+                case "hover" when first != null:
+                    if (!Engine.Hover(first))
+                    {
+                        Console.Out.WriteLine("start: no active object " + first);
+                    }
+
+                    return 1;
                 case "type" when first != null:
                     Type(first, rest);
                     return 1;

@@ -1,5 +1,7 @@
-// Stand-in for Unity's UI event system (not rebuilt): selection, pointer clicks and submit.
+// Stand-in for Unity's UI event system (not rebuilt): selection, pointer clicks, pointer enter and exit, and submit.
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Events;
 using UnityEngine.StandIn;
 
 namespace UnityEngine.EventSystems
@@ -26,6 +28,50 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler
     {
         void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IPointerEnterHandler : IEventSystemHandler
+    {
+        void OnPointerEnter(PointerEventData eventData);
+    }
+
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
+    }
+
+    public enum EventTriggerType
+    {
+        PointerEnter = 0,
+        PointerExit = 1,
+    }
+
+    /// <summary>Hands the pointer's events to the listeners the scene wired for each event type.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData>
+        {
+        }
+
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        public void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+
+        public void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+
+        private void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (Entry entry in triggers.Where(e => e.eventID == id))
+            {
+                entry.callback.Invoke(eventData);
+            }
+        }
     }
 
     public interface ISubmitHandler : IEventSystemHandler

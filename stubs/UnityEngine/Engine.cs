@@ -15,6 +15,7 @@ namespace UnityEngine.StandIn
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<(Object obj, float time)> PendingDestroys = new List<(Object, float)>();
         private static readonly Dictionary<(Type, string), MethodInfo> Messages = new Dictionary<(Type, string), MethodInfo>();
+        private static GameObject Hovered;
 
         /// <summary>Set by Application.Quit; the start stops after the frame.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -54,6 +55,7 @@ namespace UnityEngine.StandIn
             Application.targetFrameRate = -1;
             Application.backgroundLoadingPriority = ThreadPriority.Normal;
             QuitRequested = false;
+            Hovered = null;
             ResetHooks?.Invoke();
         }
 
@@ -149,6 +151,33 @@ namespace UnityEngine.StandIn
             foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
             {
                 Guarded(() => handler.OnPointerClick(data));
+            }
+
+            return true;
+        }
+
+        /// <summary>The pointer leaves the object it was over and enters the active object <paramref name="name"/>; false if there is none.</summary>
+        public static bool Hover(string name)
+        {
+            GameObject target = GameObject.Find(name);
+            if (!target)
+            {
+                return false;
+            }
+
+            var data = new PointerEventData(EventSystem.current);
+            if (Hovered)
+            {
+                foreach (IPointerExitHandler handler in Hovered.GetComponents<IPointerExitHandler>())
+                {
+                    Guarded(() => handler.OnPointerExit(data));
+                }
+            }
+
+            Hovered = target;
+            foreach (IPointerEnterHandler handler in target.GetComponents<IPointerEnterHandler>())
+            {
+                Guarded(() => handler.OnPointerEnter(data));
             }
 
             return true;

@@ -97,8 +97,8 @@ namespace Tests
         [Fact]
         public void J5_NewGameSetupStartsTheChosenGameAndItsCarouselAndSeedStayInRange()
         {
-            string output = Game.Run("--development", Menu("click NewGameButton", "click PreviousTribeButton", "click NextTribeButton", "click NextTribeButton",
-                "click NextTribeButton", "click NextTribeButton", "type LevelGeneratorSeedInputField x1", "click IncrementButton", "screen",
+            string output = Game.Run("--development", Menu("click NewGameButton", "click PreviousTribeButton", "hover Carousel", "press ScrollDown", "click NextTribeButton",
+                "click NextTribeButton", "press ScrollDown", "hover AcceptButton", "press ScrollUp", "type LevelGeneratorSeedInputField x1", "click IncrementButton", "screen",
                 "type LevelGeneratorSeedInputField -4", "click DecrementButton", "screen", "key KeypadPlus", "click TribeTile_Ironhold", "wait 1", "screen",
                 "click DifficultyPreset3", "click AmountOfResourcesSection/DifficultyLvl1", "type LevelGeneratorSeedInputField 77", "click IsPrologueToggle",
                 "choose LevelGeneratorDropdown 2", "click TutorialToggle", "click AcceptButton", "wait 250", (Action)(() => Assert.True(Intro)), "key Return", "wait 5"));
