@@ -199,7 +199,7 @@ namespace PC
         {
             // The multiplier is clamped to 0..100. Zero pauses the game.
             LogAction(() => { Time.timeScale = Mathf.Clamp(timeMultiplier, 0, 100); },
-                $"Game speed increased x{Time.timeScale}");
+                $"Game speed increased x{Mathf.Clamp(timeMultiplier, 0, 100)}");
         }
 
         [ConsoleCommand("DebugMethods")]

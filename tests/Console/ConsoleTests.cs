@@ -62,7 +62,7 @@ namespace Tests
                     "> ToggleFPSCounter", "> ToggleWritingFpsInFile", "wait 3", "> ToggleWritingFpsInFile", Act(() => Assert.Equal("FPS 60", Text("FPSCounter"))),
                     "> TelemetryInfo", "> ToggleSeparateQuickSaves", "key F5", "wait 5",
                     Act(() => Assert.True(File.Exists(SavePath(data, "QuickSave_" + M<PC.SaveLoad.PCSaveSlotsManager>().GetState().CurrentGameID)))) },
-                "Game speed increased x100", "Executed requests: 1", "Construction of Shelter at (64, 61): 90 ticks left", "This level is not generated",
+                "Game speed increased x100\nconsole: Game speed increased x1\n", "Executed requests: 1", "Construction of Shelter at (64, 61): 90 ticks left", "This level is not generated",
                 "CitizenImmortality True", "Executor destroy log set to: True", "[Log] Executor destroyed: Construction of Shelter",
                 "Executed requests: 0", " State: ON", "Separate Quick Save set to: True");
             Assert.True(File.ReadAllLines(Path.Combine(data, "fps.csv")).Length >= 3 && !File.Exists(SavePath(data)));
