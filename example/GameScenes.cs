@@ -4,6 +4,7 @@ using PC.Installers;
 using PC.LevelGenerator;
 using PC.TerrainGrid;
 using PC.UI;
+using PC.ViewModels;
 using PC.WorldView;
 using UnityEditor.Events;
 using UnityEngine;
@@ -57,6 +58,7 @@ namespace Example
             var hud = Make("Hud", ui.transform);
             var table = Add<PCDebugTribeDynamicTableView>("DebugTribeDynamicTableView", hud.transform);
             Set(table, "TableText", Text("TableText", table.transform, ""));
+            Set(table, "RelationDetails", table.gameObject.AddComponent<PCTribeRelationsDetailsViewModel>());
             Set(ui, "Hud", hud);
             Set(ui, "DebugTribeDynamicTableView", table);
         }

@@ -12,7 +12,6 @@ using PC.Onboarding;
 using PC.Quests;
 using PC.TechTree;
 using PC.TerrainGrid;
-using PC.ViewModels;
 using PC.WorldView;
 using TMPro;
 using UnityEngine;
@@ -132,9 +131,9 @@ namespace Tests
         [Fact]
         public void J24_TribeAttributesRelationsLeadersAndComments()
         {
-            Play(null, new[] { "> SetCitizensInTribeTo 2 5", "> AddStatusToTribe 1 Grieving", "> AddTraitToTribe 1 Curious", "> SetTribeUnrestTo 1 500", "> SetUnrestToAll 20",
+            string output = Play(null, new[] { "> SetCitizensInTribeTo 2 5", "> AddStatusToTribe 1 Grieving", "> AddTraitToTribe 1 Curious", "> SetTribeUnrestTo 1 500", "> SetUnrestToAll 20",
                     "> TryGetNextExpTier 1", "> ChangeRelation 1 9 40", "> ChangeRelation 1 2 40", "> Relations_RecalculatePredictions", "> TribesRelations",
-                    "> ToggleDisplayDebugTribeRelationsValues", Act(() => Assert.True(PCTribeRelationsDetailsViewModel.DisplayDebugValues)), "> ToggleDisplayDebugTribeRelationsValues",
+                    "> TribesRelationsBrackets", "> ToggleDisplayDebugTribeRelationsValues", "> TribesRelationsBrackets", "> ToggleDisplayDebugTribeRelationsValues",
                     "> AddLeaderToTribe 1 Mara", "> AddLeaderToTribe 1 Nobody", "> ChangeTribeLeader 1 Wyn", "> ActivateCommentWithID Wyn_Quiet", "> ActivateCommentWithID Nope",
                     "> ActivateRandomComment", "> Logs_InGameComments", Act(() =>
                     {
@@ -145,6 +144,7 @@ namespace Tests
                 "Tribes indexes are incorrect", "Relation between: Drifters and ", "[Warning] Couldn't add leader Nobody.",
                 "Drifters changed leader from Mara to Wyn ", "ActivateCommentWithID: Comment with ID 'Wyn_Quiet'", "ActivateCommentWithID: Failed",
                 "Day 0 Wyn of Drifters: Quiet nights are the best ones.");
+            Assert.Matches("Drifters +- +Warm\n(.|\n)*Drifters +-Warm 40 \\(", output);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using PC.Citizens;
+using PC.ViewModels;
 using TMPro;
 using UnityEngine;
 using Zenject;
@@ -41,6 +42,7 @@ namespace PC.UI
     public class PCDebugTribeDynamicTableView : MonoBehaviour
     {
         [SerializeField] private TextMeshProUGUI TableText;
+        [SerializeField] private PCTribeRelationsDetailsViewModel RelationDetails;
         [Inject] private PCCitizenManager CitizenManager;
         [Inject] private PCClusterManager ClusterManager;
 
@@ -69,7 +71,7 @@ namespace PC.UI
                 case Relations: return relation.Value.ToString("0.#");
                 case RelationsChanges: return relation.Change.ToString("+0.#;-0.#;0");
                 case RelationsDestinations: return relation.Destination.ToString("0.#");
-                case RelationsBrackets: return PCCitizenTribeRelation.GetBracket(relation.Value);
+                case RelationsBrackets: RelationDetails.Set(relation); return RelationDetails.RelationValue;
                 case RelationsDestinationBrackets: return PCCitizenTribeRelation.GetBracket(relation.Destination);
                 default: return ClusterManager.GetClusters().Count(cluster => Shared(cluster.Id, tribe) && Shared(cluster.Id, other)).ToString();
             }
