@@ -71,7 +71,9 @@ namespace Example
             GameObject loadingUI = Make("LoadingUI", background.transform);
             Set(controller, "LoadingUI", loadingUI);
             Set(controller, "LoadingLabel", Text("LoadingLabel", loadingUI.transform, "Loading"));
-            Set(controller, "LoadingPhaseLabel", Text("LoadingPhaseLabel", loadingUI.transform, ""));
+            var phase = Add<VMTextMeshProUGUI>("LoadingPhaseLabel", loadingUI.transform);
+            phase.gameObject.AddComponent<LayoutElement>().ignoreLayout = true;
+            Set(controller, "LoadingPhaseLabel", phase);
             Set(controller, "LoadingSlider", Add<Slider>("LoadingSlider", loadingUI.transform));
             GameObject hints = Make("HintsAndPromptsUI", background.transform);
             Set(controller, "HintsAndPromptsUI", hints);

@@ -1,34 +1,28 @@
+using System;
 using System.Reflection;
-using Example;
 using TMPro;
-using UnityEngine.StandIn;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.GameKit;
 
 namespace Tests
 {
     public class TextLayoutTests
     {
         [Fact]
-        public void TextIgnoringLayoutIsMarkedDirtyButNotQueuedForRebuild()
+        public void J17_PhaseLabelIgnoringLayoutIsMarkedDirtyButNotQueuedForRebuild()
         {
-            Game.Reset();
-            VMTextMeshProUGUI laidOut = null, ignoring = null;
-            Engine.RegisterScene("Texts", () =>
+            Game.Run(Loader, "wait 5", "click LevelGeneratorButton", "click StartLevelGeneratorButton", "wait 60", (Action)(() =>
             {
-                laidOut = SceneKit.Add<VMTextMeshProUGUI>("LaidOut");
-                ignoring = SceneKit.Add<VMTextMeshProUGUI>("Ignoring");
-                ignoring.gameObject.AddComponent<LayoutElement>().ignoreLayout = true;
-            });
-            Engine.Start("Texts");
-
-            laidOut.text = "Day 1";
-            ignoring.text = "Day 1";
-
-            Assert.Contains(laidOut.rectTransform, LayoutRebuilder.Pending);
-            Assert.DoesNotContain(ignoring.rectTransform, LayoutRebuilder.Pending);
-            FieldInfo layoutDirty = typeof(TMP_Text).GetField("m_isLayoutDirty", BindingFlags.Instance | BindingFlags.NonPublic);
-            Assert.True((bool)layoutDirty.GetValue(ignoring));
+                var phase = GameObject.Find("LoadingPhaseLabel").GetComponent<VMTextMeshProUGUI>();
+                var label = GameObject.Find("LoadingLabel").GetComponent<TextMeshProUGUI>();
+                (phase.text, label.text) = ("Day 1", "Day 1");
+                Assert.Contains(label.rectTransform, LayoutRebuilder.Pending);
+                Assert.DoesNotContain(phase.rectTransform, LayoutRebuilder.Pending);
+                FieldInfo layoutDirty = typeof(TMP_Text).GetField("m_isLayoutDirty", BindingFlags.Instance | BindingFlags.NonPublic);
+                Assert.True((bool)layoutDirty.GetValue(phase));
+            }));
         }
     }
 }

@@ -152,10 +152,11 @@ namespace Tests
         {
             string[] tables = { "Population", "CommonCitizens", "TotalCommonCitizens", "SickCount", "IdleCount", "Relations", "RelationsChanges", "RelationsDestinations",
                 "RelationsBrackets", "RelationsDestinationBrackets", "Collaborations" };
-            Play(null, tables.Select(t => (object)("> Tribes" + t)).Prepend("> SetCitizensInTribeTo 2 3").Prepend("> MakeSick 1 2 40")
+            string output = Play(null, tables.Select(t => (object)("> Tribes" + t)).Prepend("> SetCitizensInTribeTo 2 3").Prepend("> MakeSick 1 2 40")
                     .Append(Act(() => Assert.StartsWith("ExtractionCollaboration\n", Text("TableText")))).Append("> TribesPopulation 3").ToArray(),
                 "[Log] SickCount\nDrifters           2\n", "[Log] RelationsBrackets\n            Drifters",
                 "Wrong parameters for TribesPopulation");
+            Assert.Matches("CommonCitizens\n +Drifters +\\w+\nDrifters +- +6\n\\w+ +3 +-\n", output);
         }
 
         [Fact]

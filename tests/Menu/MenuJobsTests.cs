@@ -7,10 +7,10 @@ using PC.Installers;
 using PC.LevelGenerator;
 using PC.Scenarios;
 using PC.UI;
+using PC.ViewModels;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using VM;
 using Xunit;
@@ -42,16 +42,16 @@ namespace Tests
             typeof(PCUIMainMenuWindowController).GetField("WasSplashScreenShown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             string data = Game.NewDataFolder();
             File.WriteAllText(Path.Combine(data, "prefs.json"), "{\"Volume_Master\": \"0.5\"}");
+            GameObject sound = null;
             string output = Game.RunIn(data, "", "wait 3", "screen", "press Down", "press Down", (Action)(() =>
             {
-                Assert.Equal((60, 0.5f, "Fonts/Default", 2), (Application.targetFrameRate, AudioListener.volume, TMP_Settings.defaultFontAsset.name, QualitySettings.GetQualityLevel()));
+                Assert.Equal((60, 0.5f, "Fonts/Default", 2), (Application.targetFrameRate, AudioListener.volume, TMP_Settings.defaultFontAsset.name, QualitySettings.Level));
                 Assert.True(IsLoaded("PCLoadingScreen") && Resources.FindObjectsOfTypeAll<TextMeshProUGUI>().Any(t => t.text.EndsWith("Thanks for playing")));
-                UnityEngine.Object.DontDestroyOnLoad(new GameObject("Old") { tag = "SoundSystem" });
-                SceneManager.LoadScene("PCMainMenu_New");
-            }), "wait 2", "press Down");
-            Assert.True(!GameObject.FindGameObjectWithTag("SoundSystem") && GameObject.FindGameObjectsWithTag("UIModHandler").Length == 1);
+            }), "click NewGameButton", "click StartNewGameButton", "click StartLevelGeneratorButton", "wait 250", "key Return", "wait 60",
+                (Action)(() => Assert.True(sound = GameObject.FindGameObjectWithTag("SoundSystem"))), "key Escape", "click MainMenuButton", "wait 20", "press Down");
+            Assert.True(IsLoaded("PCMainMenu_New") && !sound && GameObject.FindGameObjectsWithTag("UIModHandler").Length == 1);
             Assert.Matches("Steam client initialized(.|\n)*Recommended video settings applied(.|\n)*screen: text Prompt \"Press any key\"", output);
-            Assert.Equal(2, Count(output, "Sound: Audio/UIHover")); // the first press only ends the splash; the reload binds the keys at once
+            Assert.Equal(2, Count(output, "Sound: Audio/UIHover")); // the first press only ends the splash; the menu opened again binds the keys at once
             Assert.DoesNotContain("Recommended", Game.RunIn(data, "", "wait 3"));
         }
 
@@ -129,7 +129,8 @@ namespace Tests
             string data = Game.NewDataFolder();
             Folder(data, "Mods/Alpha");
             File.WriteAllText(Path.Combine(Folder(data, "Mods/Beta"), "description.txt"), "More water\n");
-            string output = Game.RunIn(data, "", Menu("click ModsButton", "click ModRow_Alpha/ActivateToggle", "click ModRow_Beta/ActivateToggle",
+            string output = Game.RunIn(data, "", Menu("click ModsButton", (Action)(() => Assert.Equal(new[] { true, false },
+                new[] { "ModRow_Alpha", "ModRow_Beta" }.Select(row => GameObject.Find(row).GetComponent<PCModViewModel>().ShowSeparator))), "click ModRow_Alpha/ActivateToggle", "click ModRow_Beta/ActivateToggle",
                 "click ModRow_Alpha/DisableToggle", "click ModRow_Beta/SelectToggle", "click ShowActiveModsToggle", "wait 1", "screen", "click ActivateModsButton", "screen"));
             Assert.Matches("text ModName \"Beta\"\n.*ModDescription \"More water\"\n.*ModName \"Beta\"(.|\n)*Active mods: \\[Beta\\]\nscreen: button ContinueButton", output);
             Assert.DoesNotContain("Alpha", output);

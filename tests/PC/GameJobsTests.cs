@@ -58,14 +58,9 @@ namespace Tests
             Assert.DoesNotContain("PressAnyButtonPrompt", output.Substring(output.IndexOf("Hiding Loading Screen")));
 
             int introEnded = -1;
-            output = Game.Run(Loader, "wait 5", (Action)(() => // as the new-game setup starts a game: the intro after the key
-            {
-                var starter = Asset<PC.PCGameStarter>("PCGameStarter");
-                starter.SetLevelGenerator(Asset<PCMapRulesetAsset>("LevelGenerator/Rulesets/Temperate"), 3);
-                manager = Asset<PCLoadingScreenManager>("PCLoadingScreenManager");
-                manager.OnIntroFinished += () => introEnded = Time.frameCount;
-                manager.Show(() => starter.Run(false, "QuickSave"), true);
-            }), "wait 250", "key Return", "wait 100", (Action)(() => Assert.True(manager.IsActive && introEnded < 0)), "wait 120");
+            Game.Run("", MenuJobsTests.Menu("click NewGameButton", "click AcceptButton", (Action)(() =>
+                (manager = Asset<PCLoadingScreenManager>("PCLoadingScreenManager")).OnIntroFinished += () => introEnded = Time.frameCount),
+                "wait 250", "key Return", "wait 100", (Action)(() => Assert.True(manager.IsActive && introEnded < 0)), "wait 120"));
             Assert.True(introEnded > 0 && !manager.IsActive);
         }
 
@@ -157,16 +152,15 @@ namespace Tests
         public void J15_GameOverAndStoryCompleteReportTheMission()
         {
             string data = Game.NewDataFolder();
-            Game.RunIn(data, Loader, Lines(Generate, Play, new object[] { (Action)(() =>
-            {
-                GameManager.InvokeGameOver();
-                GameManager.InvokeStoryComplete();
-            }) }));
+            Game.RunIn(data, Loader, Lines(DefaultGame, new object[] { "> StartChapterWithId Epilogue", "> RemoveAll" }));
             string[] missions = File.ReadAllLines(Path.Combine(data, "telemetry.log")).Where(l => l.StartsWith("event mission ")).ToArray();
             Assert.Equal(2, missions.Length);
-            Assert.Contains("\"gameOver\":true", missions[0]);
-            Assert.Contains("\"gameOver\":false", missions[1]);
+            Assert.Contains("\"gameOver\":false", missions[0]);
+            Assert.Contains("\"gameOver\":true", missions[1]);
             Assert.Contains("ach_leaders_of_men", File.ReadAllText(Path.Combine(data, "steam_achievements.json")));
+
+            string output = Game.Run(Loader, Lines(DefaultGame, new object[] { "> SetCitizensInTribeTo 1 1", "> StartChapterWithId Epilogue" }));
+            Assert.True(output.Contains("Story chapter started: Epilogue") && !output.Contains("ach_leaders_of_men"));
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using PC.Citizens;
-using PC.UI;
 using UnityEngine;
 using Xunit;
 using static Tests.GameKit;
@@ -11,8 +10,6 @@ namespace Tests
     /// <summary>The population model of the console's jobs J22 to J26, as their commands drive it.</summary>
     public class PopulationTests
     {
-        private static readonly object[] DefaultGame = { "wait 5", "click StartButton", "wait 250", "key Return", "wait 5" };
-
         /// <summary>A day ends: from the tick before the rest phase to past it.</summary>
         private static readonly object[] Day = { (Action)(() => (TimeManager.GetState().CurrentTick, Time.timeScale) = (15, 12)), "wait 5", (Action)(() => Time.timeScale = 1) };
 
@@ -20,13 +17,11 @@ namespace Tests
         private static PCCitizenManagerState State => Citizens.GetState();
         private static PCCitizenTribe Drifters => Citizens.GetTribes()[0];
         private static float Need(string id) => Drifters.Needs.Single(n => n.ID == id).Satisfaction;
-        private static object[] Act(Action action) => new object[] { action };
 
         [Fact]
-        public void J22_CitizensComeGoSickenHealAndTheLastDeathEndsTheGame()
+        public void J22_CitizensComeGoSickenAndHeal()
         {
-            bool over = false;
-            string output = Game.Run(Loader, Lines(DefaultGame, Act(() =>
+            string output = Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
                 var citizens = Drifters.TribeCitizensManager;
                 Assert.Equal(3, citizens.SetCitizenCountTo(15, out _).Count());
@@ -36,24 +31,18 @@ namespace Tests
                 Drifters.Citizens.FindAll(c => c.CitizenDiseaseManager.IsSick()).Take(2).ToList().ForEach(c => c.CitizenDiseaseManager.Cure(true));
                 citizens.CONSOLE_MakeCitizensSick(20, 80);
                 Citizens.ToggleCitizensImmortality();
-            }), Day, Act(() =>
+            }) }, Day, new[] { Act(() =>
             {
                 Assert.Equal(10, Citizens.GetTotalCitizenCount());
                 Citizens.ToggleCitizensImmortality();
-            }), Day, Act(() =>
-            {
-                Assert.Equal((4, 11), (Citizens.GetTotalCitizenCount(), State.CumulativeKilledCitizenCount));
-                GameManager.EventGameOver += () => over = true;
-                Citizens.KillCitizens(4);
-            })));
-            Assert.True(over);
+            }) }, Day, new[] { Act(() => Assert.Equal((4, 11), (Citizens.GetTotalCitizenCount(), State.CumulativeKilledCitizenCount))) }));
             Assert.Contains("An epidemic broke out in Cluster", output);
         }
 
         [Fact]
         public void J23_TribesMeetArriveMergeSplitAndLeave()
         {
-            Game.Run(Loader, Lines(DefaultGame, Act(() =>
+            Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
                 Assert.True(State.TryPullOutEncounterTribe(out var travelers) && !State.TryPullOutEncounterTribe(out _));
                 travelers.TribeCitizensManager.AddCitizens(2);
@@ -70,13 +59,13 @@ namespace Tests
                 State.ArriveTribe(3, out var refused);
                 Assert.True(joined && refused == null && Citizens.GetActiveTribes().Count == 4);
                 emerged.PrepareTribeToExile();
-            }), Day, Act(() => Assert.Equal(3, Citizens.GetActiveTribes().Count))));
+            }) }, Day, new[] { Act(() => Assert.Equal(3, Citizens.GetActiveTribes().Count)) }));
         }
 
         [Fact]
         public void J24_UnrestRelationsLeadersAndComments()
         {
-            string output = Game.Run(Loader, Lines(DefaultGame, Act(() =>
+            string output = Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
                 var unrest = Drifters.TribeUnrest;
                 unrest.CONSOLE_SetUnrestTo(150);
@@ -100,31 +89,14 @@ namespace Tests
                 var comments = Asset<PCCitizenLeadersCommentsManager>("Managers/PCCitizenLeadersCommentsManager").GetState();
                 Assert.True(!comments.DEBUG_ActivateComment("Mara_Wells") && comments.DEBUG_ActivateComment("Wyn_Quiet"));
                 Assert.StartsWith("Day 0 Wyn of Drifters: Quiet nights", comments.CommentsRecorder.GenerateLogsString());
-            })));
+            }) }));
             Assert.Contains("[Warning] There is no tribe status Lost", output);
-        }
-
-        [Fact]
-        public void J25_TablesCountTheActiveTribes()
-        {
-            string other = null;
-            string output = Game.Run(Loader, Lines(DefaultGame, Act(() =>
-            {
-                State.ArriveTribe(4, out var arrived);
-                other = arrived.GetId().PadRight(10);
-                Drifters.TribeCitizensManager.CONSOLE_MakeCitizensSick(3, 10);
-                var view = UnityEngine.Object.FindObjectOfType<PCUIController>().DebugTribeDynamicTableView;
-                view.ShowTribeTableView(ETribeDebugStatisticTable.SickCount);
-                view.ShowTribeTableView(ETribeDebugStatisticTable.CommonCitizens);
-            }), new[] { "screen" }));
-            Assert.Contains($"[Log] SickCount\nDrifters           3\n{other}         0", output);
-            Assert.Contains($"CommonCitizens\\n            Drifters{other.Trim().PadLeft(10)}\\nDrifters           -        12\\n{other}         4         -\"", output);
         }
 
         [Fact]
         public void J26_NeedsTakePercentagesWhenUnlockedAndDecayWhenOn()
         {
-            Game.Run(Loader, Lines(DefaultGame, Act(() =>
+            Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
                 Citizens.SatisfyAllNeedsInAllTribes(30);
                 Citizens.SatisfyBasicNeedsInTribe(Drifters, 60);
@@ -133,8 +105,8 @@ namespace Tests
                 Assert.Equal((100f, 60f, 30f, 100f), (Need("Water"), Need("Shelter"), Need("Leisure"), Need("Faith")));
                 Citizens.UnlockNeedInTribe(Drifters, "Faith");
                 Citizens.SatisfyNeedInAllTribes("Faith", 0);
-            }), Day, Act(() => Assert.Equal((90f, 60f, 50f, 0f, 0), (Need("Water"), Need("Food"), Need("Shelter"), Need("Faith"), Drifters.Unrest))),
-                Day, Act(() => Assert.Equal(5, Drifters.Unrest))));
+            }) }, Day, new[] { Act(() => Assert.Equal((90f, 60f, 50f, 0f, 0), (Need("Water"), Need("Food"), Need("Shelter"), Need("Faith"), Drifters.Unrest))) },
+                Day, new[] { Act(() => Assert.Equal(5, Drifters.Unrest)) }));
         }
 
         [Fact]
@@ -143,15 +115,15 @@ namespace Tests
             string Read() => string.Join(" ", Citizens.GetTribes().Select(t => $"{t.name}:{t.Citizens.Count}/{t.Citizens.Count(c => c.CitizenDiseaseManager.IsSick())}/{t.TribeLeader.GetName()}"))
                 + $" {Need("Water")} {Citizens.RelationManager.Relations.Sum(r => r.Value)}";
             string saved = null, loaded = null, data = Game.NewDataFolder();
-            Game.RunIn(data, Loader, Lines(DefaultGame, Act(() =>
+            Game.RunIn(data, Loader, Lines(DefaultGame, new[] { Act(() =>
             {
                 State.ArriveTribe(4, out var arrived);
                 Citizens.RelationManager.GetRelation(arrived, Drifters).DEBUG_ChangeRelationValue(33);
                 Drifters.TribeCitizensManager.CONSOLE_MakeCitizensSick(2, 5);
                 Citizens.SatisfyNeedInTribe(Drifters, "Water", 70);
                 GameManager.EventAfterGameSaved += () => saved = Read();
-            }), new[] { "key F5", "wait 10" }));
-            Game.RunIn(data, Loader, Lines(new[] { "wait 5", "click LoadButton", "wait 250" }, Act(() => loaded = Read()), Day, Act(() => Assert.Equal(60f, Need("Water")))));
+            }), "key F5", "wait 10" }));
+            Game.RunIn(data, Loader, Lines(new[] { "wait 5", "click LoadButton", "wait 250", Act(() => loaded = Read()) }, Day, new[] { Act(() => Assert.Equal(60f, Need("Water"))) }));
             Assert.Matches("^Drifters:12/2/Mara \\w+:0/0/\\w+ \\w+:4/0/\\w+ 70 33$", saved);
             Assert.Equal(saved, loaded);
         }

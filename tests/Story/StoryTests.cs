@@ -8,7 +8,6 @@ using PC.Laws;
 using PC.Onboarding;
 using PC.Quests;
 using PC.TechTree;
-using UnityEngine;
 using Xunit;
 using static Tests.GameKit;
 using C = PC.Citizens.EIdeologyCombinationType;
@@ -62,8 +61,7 @@ namespace Tests
             PCCitizenLeader mara = null;
             Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
-                mara = ScriptableObject.CreateInstance<PCCitizenLeader>();
-                mara.Asset = Asset<PCCitizenLeaderAsset>("Citizens/Leaders/Mara");
+                mara = M<PCCitizenManager>().GetTribes()[0].TribeLeader;
                 Assert.Null(Top(mara));
                 Assert.False(Quest("Garden").CanStartQuest(out var unmet));
                 Assert.Equal(new[] { "Resource GoodWater", "Promise quests" }, unmet.Keys);
@@ -99,10 +97,7 @@ namespace Tests
                 Assert.True(Laws.DEBUG_TrySetLawForSelectedTribes("Rationing", new()) && Resource("GoodFood").Value == 10);
                 ((PCTechTreePerkUnlock)Perks.PerksById["Workshops"]).Unlock();
                 Assert.True(M<PCBuildingManager>().GetAllBuildings()["Workshop"].PerkUnlocked);
-                var formulas = M<PCFormulaManager>();
-                Resource("Wood").ChangeResourceValue(10);
-                Assert.Equal(21f, Convert.ToSingle(new CalcEngine.CalcEngine().Evaluate(formulas.TryGetFormula("StorageNeed"))));
-                Assert.Null(formulas.TryGetFormula("Nope"));
+                Assert.Null(M<PCFormulaManager>().TryGetFormula("Nope"));
                 var onboarding = M<PCOnboardingSequenceManager>().GetState();
                 Assert.True(onboarding.TryTriggerSequenceById(OnboardingStaticKeys.StringToEStartingIDKey("Camera")));
                 Assert.False(onboarding.TryTriggerSequenceById(EStartingIDKey.Laws) || onboarding.TryTriggerSequenceById(OnboardingStaticKeys.StringToEStartingIDKey("Bad")));

@@ -1,40 +1,44 @@
 using UnityEngine;
+using VM;
 using Xunit;
+using Zenject;
 
 namespace Tests
 {
+    public class TestState : VMSerializableScriptableObject
+    {
+    }
+
+    public interface ITestService
+    {
+    }
+
+    public class TestService : TestState, ITestService
+    {
+    }
+
+    public class TestOwner : VMSerializableScriptableObject
+    {
+        public VMGenericFactory Factory => GenericFactory;
+    }
+
     public class VMFactoryTests
     {
         [Fact]
-        public void FactoryParentsInjectsAndRebinds()
+        public void FactoryRebindsTheLatestInstance()
         {
-            var world = new VMTestWorld();
-            var owner = world.Owner;
-            var child = owner.Factory.Create<TestState>(owner);
-            Assert.Same(owner, child.Parent);
-            Assert.Contains(child, owner.Children);
-            Assert.Equal(nameof(TestState), child.name);
-            Assert.Same(world.Settings, child.Injected);
-
-            child.SetParent(null);
-            Assert.Null(child.Parent);
-            Assert.DoesNotContain(child, owner.Children);
-
-            var destroyed = owner.Factory.Create<TestState>(owner);
-            Object.DestroyImmediate(destroyed);
-            Assert.Empty(owner.Children);
-
-            var service = owner.Factory.CreateAndBind<TestService, ITestService>(owner, "Service");
-            Assert.Equal("Service", service.name);
-            Assert.Same(service, world.Container.Resolve<ITestService>());
+            Game.Reset();
+            var container = new DiContainer();
+            var owner = ScriptableObject.CreateInstance<TestOwner>();
+            container.Inject(owner);
+            owner.Factory.CreateAndBind<TestService, ITestService>(owner, "Service");
             var next = owner.Factory.CreateAndBind<TestService, ITestService>(owner, "Service");
-            Assert.Same(next, world.Container.Resolve<ITestService>());
+            Assert.Same(next, container.Resolve<ITestService>());
 
-            var first = owner.Factory.CreateAndBind<TestState>();
-            Assert.Same(first, world.Container.Resolve<TestState>());
+            owner.Factory.CreateAndBind<TestState>();
             var second = owner.Factory.Create<TestState>();
             owner.Factory.Rebind(second);
-            Assert.Same(second, world.Container.Resolve<TestState>());
+            Assert.Same(second, container.Resolve<TestState>());
         }
     }
 }

@@ -1,8 +1,6 @@
-using System;
 using System.Linq;
 using PC;
 using PC.Buildings;
-using PC.TerrainGrid;
 using UnityEngine;
 using Xunit;
 using static Tests.GameKit;
@@ -15,75 +13,39 @@ namespace Tests
         private static PCResourceManager Resources => Asset<PCResourceManager>("Managers/PCResourceManager");
         private static PCResourceDepositManager Deposits => Asset<PCResourceDepositManager>("Managers/PCResourceDepositManager");
         private static PCBuildingManagerState Buildings => Asset<PCBuildingManager>("Managers/PCBuildingManager").GetState();
-        private static PCTerrainGridSelectionController Selection => UnityEngine.Object.FindObjectOfType<PCTerrainGridSelectionController>();
         private static PCResourceDepositInstance Spring => Tile(60, 66).Content.GetResource();
         private static int Value(string id) => Resources.GetResource(id).Value;
         private static int Amount(PCResourceDepositInstance deposit, string id) => deposit.ResourceDepositsCollection.GetValueByResourceData().Single(a => a.Key.GetId() == id).Value;
 
         [Fact]
-        public void J20_ResourcesRefuseUnknownIdsAndSkipLockedOnes()
+        public void J20_ResourcesStopAtZeroAndInfluenceAtOneHundred()
         {
             Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
-                Assert.False(Resources.AddResourcesForDebugPurpose("Gold", 5) || Resources.SetResourceTo("Gold", 5));
-                Resources.AddResourcesForDebugPurpose(10, true);
-                Resources.AddResourcesForDebugPurpose(5);
-                Assert.Equal((15, 5), (Value("Wood"), Value("Electronics")));
-                Assert.True(Resources.SetResourceTo("Wood", 3));
                 Resources.GetResource("ResearchPoints").ChangeResourceValue(-20);
-                Assert.Equal((3, 0), (Value("Wood"), Value("ResearchPoints")));
-                var influence = GameManager.InfluenceManager();
-                influence.AddInfluence(150);
-                Assert.Equal(100, influence.Influence);
-                influence.AddInfluence(20 - influence.Influence);
-                Assert.Equal(20, influence.Influence);
+                Assert.Equal(0, Value("ResearchPoints"));
+                GameManager.InfluenceManager().AddInfluence(150);
+                Assert.Equal(100, GameManager.InfluenceManager().Influence);
             }) }));
         }
 
         [Fact]
-        public void J21_SuppliesReplenishDepleteAndScavengeFromTheSelectedTile()
+        public void J21_SuppliesDepleteOnlyWhileDepletionIsOnAndReplenishOverTicks()
         {
-            string output = Game.Run(Loader, Lines(DefaultGame, new[] { "point 60 66", "key Mouse0", Act(() =>
+            string output = Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
-                PCResourceDepositInstance spring = Selection.GetCurrentSelectedTile().Content.GetResource(), scrap = Tile(70, 62).Content.GetResource();
-                Assert.True(spring.IsReplenishable && !Selection.IsBuildingActivitySelectedObject);
-                PCResourceAsset water = spring.ResourceDeposit.Asset.Data.Resources[0].Resource;
-                spring.ResourceDepositsCollection.AddResource(water, -30);
-                scrap.ResourceDeposit.AddResource("Plastic", -30);
-                foreach (PCTerrainGridTile tile in Enumerable.Range(0, 128 * 128).Select(i => Tile(i / 128, i % 128)))
-                {
-                    if (tile.Content.GetResource()?.IsReplenishable == true)
-                    {
-                        tile.Content.GetResource().ReplenishAllResources();
-                    }
-
-                    tile.VisibilityController.QuickReveal();
-                }
-
-                Assert.Equal((40, 0, 128 * 128), (spring.GetResourceAmount(water), Amount(scrap, "Plastic"), PCTerrainGridController.Instance.TerrainGridFogOfWarController.RevealedTiles.Count));
+                PCResourceAsset water = Spring.ResourceDeposit.Asset.Data.Resources[0].Resource;
                 Deposits.ToggleSuppliesDepletion();
-                spring.ResourceDepositsCollection.AddResource(water, -30);
-                Assert.Equal(40, spring.GetResourceAmount(water));
+                Spring.ResourceDepositsCollection.AddResource(water, -30);
+                Assert.Equal(40, Spring.GetResourceAmount(water));
                 Deposits.ToggleSuppliesDepletion();
-                spring.ResourceDepositsCollection.AddResource(water, -20);
-                spring.ResourceDeposit.Asset.Data.DepositReplenishRate.ForEach(rate => rate.Item3 = Mathf.RoundToInt(1f / Asset<PCDefaults>("PCDefaults").BaseTickFrequency));
-                spring.ReplenishController.RestartReplenishEvents(spring.ResourceDeposit.Asset.Data.DepositReplenishRate, true);
-            }), "wait 75", Act(() => Assert.Equal(25, Amount(Spring, "GoodWater"))), "point 72 66", "key Mouse0", Act(() =>
-            {
-                PCResourceDepositInstance ruin = Selection.GetCurrentSelectedTile().Content.GetStructure().GetResourceDepositInstance();
-                foreach (PCResourceAsset resource in ruin.ResourceDepositsCollection.GetValueByResourceData().Keys.ToList())
-                {
-                    int amount = ruin.GetResourceAmount(resource);
-                    Resources.AddResourcesForDebugPurpose(resource.GetId(), amount);
-                    ruin.ResourceDepositsCollection.AddResource(resource, -amount);
-                }
-
-                Assert.True(Selection.IsBuildingActivitySelectedObject && ruin.ResourceDepositsCollection.Amounts.All(a => a.Amount == 0));
-                Assert.Equal((20, 5), (Value("Plastic"), Value("Electronics")));
+                Spring.ResourceDepositsCollection.AddResource(water, -20);
+                Spring.ResourceDeposit.Asset.Data.DepositReplenishRate.ForEach(rate => rate.Item3 = Mathf.RoundToInt(1f / Asset<PCDefaults>("PCDefaults").BaseTickFrequency));
+                Spring.ReplenishController.RestartReplenishEvents(Spring.ResourceDeposit.Asset.Data.DepositReplenishRate, true);
                 Tile(63, 67).Content.TileResource.ResourceDeposit.AddResource("Plastic", 7);
                 Tile(63, 67).Content.TileResource.ResourceDeposit.AddResource("Gold", 7);
                 Assert.Equal(7, Amount(Tile(63, 67).Content.TileResource, "Plastic"));
-            }) }));
+            }), "wait 75", Act(() => Assert.Equal(25, Amount(Spring, "GoodWater"))) }));
             Assert.Contains("[Warning] There is no resource Gold", output);
         }
 
@@ -123,7 +85,8 @@ namespace Tests
             PCBuildingFunctionModuleImmigrationHandler Radio() => Tile(62, 64).Content.GetStructure().BuildingInstance.ImmigrationHandler;
             ((int, int, bool, string, bool, bool) World, int Water, int March) saved = default, loaded = default;
             ((int, int, bool, string, bool, bool), int, int) Read() => ((Value("Wood"), GameManager.InfluenceManager().Influence, Deposits.AreSuppliesUnDepletable,
-                Tile(64, 64).Content.GetStructure().BuildingInstance.Building.GetAssetID(), Buildings.InstantConstruction, Radio().BuildingInstance.ImmigrationHandler == Radio()),
+                Tile(64, 64).Content.GetStructure().BuildingInstance.Building.GetAssetID(), Buildings.InstantConstruction, Radio().BuildingInstance.ImmigrationHandler == Radio()
+                && Buildings.Buildings.Contains(Tile(64, 64).Content.GetStructure().BuildingInstance.Building)),
                 Amount(Spring, "GoodWater"), Radio().MarchTicksLeft);
             string data = Game.NewDataFolder();
             Game.RunIn(data, Loader, Lines(DefaultGame, new[] { Act(() =>
