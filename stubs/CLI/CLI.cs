@@ -44,8 +44,6 @@ namespace CLI
         /// <summary>The next command executed is bound to this key.</summary>
         public static KeyCode? PendingBindKeyCode { get; set; }
 
-        public bool IsOpen { get; private set; }
-
         /// <summary>Writes each line to standard output as <c>console: line</c> and keeps it in the output.</summary>
         public static void Log(string message)
         {
@@ -56,7 +54,10 @@ namespace CLI
             }
         }
 
-        public void ToggleConsole() => IsOpen = !IsOpen;
+        /// <summary>Shows or hides the console's window; no window is drawn here, and typed lines run either way.</summary>
+        public void ToggleConsole()
+        {
+        }
 
         /// <summary>Runs a typed line: <c>clear</c>, <c>help</c>, or a command with its arguments.</summary>
         public void Execute(string line)

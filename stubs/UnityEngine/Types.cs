@@ -122,8 +122,6 @@ namespace UnityEngine
     {
         internal static int Level;
 
-        public static int GetQualityLevel() => Level;
-
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => Level = index;
     }
 
