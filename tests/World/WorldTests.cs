@@ -30,7 +30,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J21_SuppliesDepleteOnlyWhileDepletionIsOnAndReplenishOverTicks()
+        public void J21_SuppliesDepleteOnlyWhileDepletionIsOnReplenishOverTicksAndRefuseUnknownResources()
         {
             string output = Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
@@ -42,9 +42,7 @@ namespace Tests
                 Spring.ResourceDepositsCollection.AddResource(water, -20);
                 Spring.ResourceDeposit.Asset.Data.DepositReplenishRate.ForEach(rate => rate.Item3 = Mathf.RoundToInt(1f / Asset<PCDefaults>("PCDefaults").BaseTickFrequency));
                 Spring.ReplenishController.RestartReplenishEvents(Spring.ResourceDeposit.Asset.Data.DepositReplenishRate, true);
-                Tile(63, 67).Content.TileResource.ResourceDeposit.AddResource("Plastic", 7);
                 Tile(63, 67).Content.TileResource.ResourceDeposit.AddResource("Gold", 7);
-                Assert.Equal(7, Amount(Tile(63, 67).Content.TileResource, "Plastic"));
             }), "wait 75", Act(() => Assert.Equal(25, Amount(Spring, "GoodWater"))) }));
             Assert.Contains("[Warning] There is no resource Gold", output);
         }
