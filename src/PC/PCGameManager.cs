@@ -558,7 +558,11 @@ namespace PC
 				ViewManager = null;
 			}
 
-			AudioManager.Dispose();
+			if (AudioManager)
+			{
+				AudioManager.Dispose();
+			}
+
 			DestroyRuntimeManagers();
 
 			GameDisposing = false;
@@ -689,10 +693,6 @@ namespace PC
 
 			Debug.Log("PCGameManager.OnGameInitialization");
 			GameInitialized = false;
-
-			// Clearing the start command destroys it, so IsGameLoadingFromSave and
-			// IsGameByLevelGenerator return false from this point until a new command is set.
-			SetGameStartCommand(null);
 
 			TilesDefinitionsManager.Initialize(this);
 			LevelGeneratorManager.Initialize();
@@ -1288,7 +1288,7 @@ namespace PC
 		/// </summary>
 		private void TryUnlockAchievement_ProLife()
 		{
-			if (CitizenManager.GetState().CumulativeKilledCitizenCount > 10)
+			if (!AchievementsManager || CitizenManager.GetState().CumulativeKilledCitizenCount > 10)
 			{
 				return;
 			}

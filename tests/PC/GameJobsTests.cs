@@ -68,14 +68,15 @@ namespace Tests
         public void J10_NewGameLoadsScenesInOrderAndStartsTime()
         {
             int atPrompt = 0, beforeKey = 0, playing = 0;
-            string output = Game.Run(Loader, Lines(Generate, new object[] { (Action)(() => atPrompt = TimeManager.CurrentTick), "wait 60",
+            bool generated = false;
+            string output = Game.Run(Loader, Lines(Generate, new object[] { (Action)(() => (atPrompt, generated) = (TimeManager.CurrentTick, GameManager.IsGameByLevelGenerator(out _, out _))), "wait 60",
                 (Action)(() => beforeKey = TimeManager.CurrentTick) }, Play, new object[] { (Action)(() => playing = TimeManager.CurrentTick) }));
             string[] scenes = ScenesStarted(output);
             Assert.Equal(new[] { "PCGame", "PCMapSquare_Forest", "PCMapSquare_Lake", "PCLevelGenerator", "PCWorld", "PCUI" }, scenes);
             string[] steps = { "PCGameManager.OnMainSceneInitialized", "PCGameManager.OnGameInitialization", "PCGameManager.LateInitialize",
                 "PCGameManager.StartGame", "Waiting for any key pressed", "Hiding Loading Screen" };
             Assert.Equal(steps.OrderBy(output.IndexOf), steps);
-            Assert.True(atPrompt == beforeKey && playing >= beforeKey + 2, $"ticks {atPrompt}, {beforeKey}, {playing}");
+            Assert.True(atPrompt == beforeKey && playing >= beforeKey + 2 && generated, $"ticks {atPrompt}, {beforeKey}, {playing}");
             Assert.Contains("PCLevelGeneratorController: map squares [PCMapSquare_Forest, PCMapSquare_Lake]", output);
             Assert.False(IsLoaded("PCMapSquare_Forest"));
         }
