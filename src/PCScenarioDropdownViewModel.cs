@@ -58,9 +58,9 @@ public class PCScenarioDropdownViewModel : MVVMViewModel
             }
            
         }
-        // Replaces all options; the selected index is not reset here, so it may point past a
-        // shorter list.
+        // Replaces all options; the selected index is clamped to the new list.
         LevelGeneratorDropdown.options = optionsData;
+        LevelGeneratorDropdown.value = Mathf.Clamp(LevelGeneratorDropdown.value, 0, optionsData.Count - 1);
     }
 
     public PCScenarioAsset GetCurrentScenario()

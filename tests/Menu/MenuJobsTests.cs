@@ -111,6 +111,9 @@ namespace Tests
             DifficultyLevel difficulty = Asset<PCScenarioManager>("Managers/PCScenarioManager").SetDifficultyLevel;
             Assert.Equal(new[] { 1, 3, 2, 3 }, Enum.GetValues<DifficultyLevel.CategoryType>().Select(difficulty.DifficultyLevelForCategory));
             Assert.True(VMUserPrefsManager.GetValue(PC.PCUserPrefsKeys.OnboardingSkippedKey));
+
+            output = Game.Run("--development", Menu("click NewGameButton", "click IsPrologueToggle", "choose LevelGeneratorDropdown 2", "click IsPrologueToggle", "click AcceptButton", "wait 250"));
+            Assert.True(!output.Contains("[Error]") && Intro && Generator.CurrentMapRulesetAsset.Data.ID == "Temperate");
         }
 
         [Fact]
@@ -118,7 +121,8 @@ namespace Tests
         {
             Game.Run("--development", Menu("click NewGameButton", "click TribeTile_Keepers", "type LevelGeneratorSeedInputField 555", "click IsPrologueToggle",
                 "choose LevelGeneratorDropdown 2", "click StartNewGameButton", "key Escape", "click StartNewGameButton", "key Escape",
-                (Action)(() => Assert.False(GameObject.Find("StartNewGameWindow"))), "click StartNewGameButton", "click StartLevelGeneratorButton", "wait 250"));
+                (Action)(() => Assert.False(GameObject.Find("StartNewGameWindow"))), "click StartNewGameButton", (Action)(() => GameObject.Find("StartNewGameWindow").GetComponent<PCUIStartNewGameController>().Hide()),
+                "click StartNewGameButton", "key Escape", (Action)(() => Assert.False(GameObject.Find("StartNewGameWindow"))), "click StartNewGameButton", "click StartLevelGeneratorButton", "wait 250"));
             Assert.Equal(("Arid", 555, false, "Keepers"), (Generator.CurrentMapRulesetAsset.Data.ID, Generator.CurrentBaseSeed, Intro,
                 Asset<PCCitizenManager>("Managers/PCCitizenManager").GetActiveTribes().Single().Asset.Data.ID));
         }

@@ -34,9 +34,9 @@ namespace PC.UI
         [SerializeField]
         public UnityEvent EventWindowClosed;
 
-        private void Awake()
+        private void OnEnable()
         {
-            // Removing before adding keeps a repeated Awake from subscribing twice.
+            // Removing before adding keeps a repeated OnEnable from subscribing twice.
             InputManager.EventPauseMenu -= OnEventUICancelButtonDown;
             InputManager.EventPauseMenu += OnEventUICancelButtonDown;
         }
