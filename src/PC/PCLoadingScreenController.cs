@@ -211,7 +211,7 @@ namespace PC
 			LoadingErrorPrompt.SetActive(false);
 			// Without the intro, the fade image fades out. With it, the fade image is cleared at
 			// once and the intro canvas fades instead. If that canvas is missing, OnHidden is
-			// never called.
+			// called at once.
 			if (!ShowIntroAfterLoad)
 			{
 				LeanTween.alpha(FadeImage.rectTransform, 0, Manager.FadingOutTime).setDelay(0.01f).setIgnoreTimeScale(true).setOnComplete(OnHidden);
@@ -222,6 +222,10 @@ namespace PC
 				if (GameIntroCanvasGroup)
 				{
 					LeanTween.alphaCanvas(GameIntroCanvasGroup, 0f, Manager.FadingOutTime).setDelay(0.01f).setIgnoreTimeScale(true).setOnComplete(OnHidden);
+				}
+				else
+				{
+					OnHidden();
 				}
 			}
 		}

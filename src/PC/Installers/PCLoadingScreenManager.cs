@@ -104,6 +104,7 @@ namespace PC.Installers
             WaitingForReadyToShow = false;
             EventBackToMainMenu = null;
             OnShowIntro = null;
+            OnLoadingProgress = null;
             _IsActive = false;
 
             WasReset = true;
