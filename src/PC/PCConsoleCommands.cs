@@ -1812,6 +1812,12 @@ namespace PC
         [ConsoleCommand("Other")]
         public void UnlockPerk(string id)
         {
+            if (!TechTreeManager.GetState().PerksById.ContainsKey(id))
+            {
+                Debug.LogWarningFormat("Unknown perk: {0}!", id);
+                return;
+            }
+
             LogAction(() =>
             {
                 if (TechTreeManager.GetState().PerksById[id] is PCTechTreePerkUnlock perk)

@@ -235,7 +235,7 @@ namespace Tests
                     "> UnlockEverythingAndAddResources", "> DisableAllQuickTestObstructors", Act(() => Assert.True(M<PCLawManager>().GetState().EstablishLawCooldownDisabled && Floor() == 10)),
                     "> SaurianDebugMode", Act(() => Assert.Equal(2, Floor())), "> SaurianDebugMode_WithPerks", "> SaurianDebugMode_WithPerksAndWarehouse",
                     Act(() => Assert.True(Floor() == 2 && !M<PCGameEventsManager>().GetState().EventsEnabled && Value("Wood") == 50100)) },
-                "[Error] System.Collections.Generic.KeyNotFoundException", "Electronics perk unlocked", "[Warning] Unknown content lock type: Nope!",
+                "[Warning] Unknown perk: Nope!", "Electronics perk unlocked", "[Warning] Unknown content lock type: Nope!",
                 "Fog of war has ben revealed", "Camera Zoom Limit Toggled", "[Log] Encampment upgraded to Warehouse");
         }
 

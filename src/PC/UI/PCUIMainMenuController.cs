@@ -184,6 +184,7 @@ namespace PC.UI
 		/// </summary>
 		public void OnButtonPointerEnter()
 		{
+			AllowKeyboardInput = false;
 			EventSystem.current.SetSelectedGameObject(null);
 		}
 

@@ -74,12 +74,14 @@ namespace PC.ViewModels
         }
 
         /// <summary>
-        /// The actor is reset first so a missing leader leaves no actor from an earlier call.
+        /// The leader and actor are reset first so a missing leader leaves neither from an earlier
+        /// call.
         /// </summary>
         private void SetDefaultLeaderInformation(PCCitizenLeadersAssetSet leadersAssetSet, PCActorsAssetSet actorsAssetSet)
         {
             // A leader whose actor ID has no match leaves the actor as null.
             _TribeActorAsset = default;
+            _TribeLeaderAsset = default;
             var leaderAsset = leadersAssetSet.GetAssets().FirstOrDefault(l => l.Data.ID == _TribeAsset.Data.DefaultLeader);
             if (!leaderAsset)
             {
