@@ -422,7 +422,7 @@ namespace PC
 		private void PreInitializeManager<TRuntimeState>(PCManagerWithState<TRuntimeState> manager, bool addToRuntimeStateByType = true)
 			where TRuntimeState : VMSerializableScriptableObject
 		{
-			TRuntimeState runtimeState = (TRuntimeState)manager.PreInitialize();
+			TRuntimeState runtimeState = manager.PreInitialize();
 
 			if (addToRuntimeStateByType)
 			{

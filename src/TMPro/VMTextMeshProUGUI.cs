@@ -18,10 +18,10 @@ namespace TMPro
             if (this == null || !IsActive())
                 return;
 
-            LayoutElement layoutElement = base.GetComponent<LayoutElement>();
+            LayoutElement layoutElement = GetComponent<LayoutElement>();
             if (layoutElement == null || layoutElement.ignoreLayout == false)
             {
-                LayoutRebuilder.MarkLayoutForRebuild(base.rectTransform);
+                LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
             }
             m_isLayoutDirty = true;
             if (m_OnDirtyLayoutCallback != null)

@@ -412,11 +412,10 @@ namespace PC.Commands
                     continue;
                 }
                 
-                Queue<AsyncOperation> operations = CoreScenesLoadingOperations;
                 PrintLog("Loading scene started: " + sceneID);
                 var operation = LoadAsyncScene(sceneID);
                 operation.priority = priority;
-                operations.Enqueue(operation);
+                CoreScenesLoadingOperations.Enqueue(operation);
                 priority--;
                 // Uses the count of scenes to load, not of queued operations, so skipped scenes
                 // leave the bar short of 1 in this phase.
@@ -454,11 +453,10 @@ namespace PC.Commands
                     continue;
                 }
                 
-                Queue<AsyncOperation> operations = AfterLoadingDataScenesLoadingOperations;
                 PrintLog("Loading scene started: " + sceneID);
                 var operation = LoadAsyncScene(sceneID);
                 operation.priority = priority;
-                operations.Enqueue(operation);
+                AfterLoadingDataScenesLoadingOperations.Enqueue(operation);
                 priority--;
                 LoadingScreenManager.SetLoadingProgress(PCLoadingScreenManager.ELoadingPhase.LoadingUIScene, (scenesToLoad.Count - priority) / (float)scenesToLoad.Count);
                 yield return null;
@@ -872,7 +870,7 @@ namespace PC.Commands
 
         private void ReadLoadMeta()
         {
-            var readMetaCommand = base.GenericFactory.Create<VMReadMetaCommand>(this);
+            var readMetaCommand = GenericFactory.Create<VMReadMetaCommand>(this);
             Meta = readMetaCommand.Run(SaveLoadSettings.RelativePathLoadFile);
 
             if (Meta != null)

@@ -183,10 +183,8 @@ namespace PC.Installers
             for (var i = 0; i < CurrentLoadingPhases.Count; i++)
             {
                 var key = CurrentLoadingPhases[i];
-                var doesValueExist = LoadingPhaseWeights.TryGetValue(key, out var tempValue);
-
                 // Phases without a weight add nothing to either sum.
-                if (!doesValueExist)
+                if (!LoadingPhaseWeights.TryGetValue(key, out var weight))
                 {
                     continue;
                 }
@@ -194,14 +192,14 @@ namespace PC.Installers
                 var isSameAsTarget = key == CurrentLoadingPhase;
                 if (!isTargetPhaseCurrentOrPast)
                 {
-                    totalWeightToReturn += tempValue * (isSameAsTarget ? phasePercentage : 1.0f);
+                    totalWeightToReturn += weight * (isSameAsTarget ? phasePercentage : 1.0f);
                     if (isSameAsTarget)
                     {
                         isTargetPhaseCurrentOrPast = true;
                     }
                 }
 
-                totalWeightAll += tempValue;
+                totalWeightAll += weight;
             }
 
             // Yields 0 when no listed phase has a weight, avoiding division by zero.

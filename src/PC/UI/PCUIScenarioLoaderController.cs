@@ -180,7 +180,7 @@ namespace PC.UI
             // Throws if the dropdown has no options, for example when the ruleset set is empty.
             var selectedAssetID = LevelGeneratorDropdown.options[LevelGeneratorDropdown.value].text;
             // A ruleset missing from the set leaves this null and disables the start button.
-            LevelGeneratorRuleset = selectedAssetID.IsNullOrEmpty() == true ? null
+            LevelGeneratorRuleset = selectedAssetID.IsNullOrEmpty() ? null
                 : LevelGeneratorManager.MapRulesetSet.GetAssets().Find(r => r.Data.ID.Equals(selectedAssetID));
             StartLevelGeneratorButton.interactable = LevelGeneratorRuleset != null;
 
