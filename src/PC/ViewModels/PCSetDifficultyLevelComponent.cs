@@ -13,9 +13,9 @@ namespace PC.ViewModels
         /// </summary>
         public void SetDifficultyLevel()
         {
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; i <= PCDifficultyLevelTableViewModel.MaxDifficultyLvl; i++)
             {
-                if (CompareTag($"DifficultyLvl{i}"))
+                if (CompareTag(PCDifficultyLevelTableViewModel.DifficultyLvlTag + i))
                 {
                     table.SetDifficultyLevelToggles(i);
                     return;
