@@ -11,7 +11,7 @@ namespace Tests
     public class TextLayoutTests
     {
         [Fact]
-        public void J17_PhaseLabelIgnoringLayoutIsMarkedDirtyButNotQueuedForRebuild()
+        public void PhaseLabelIgnoringLayoutIsMarkedDirtyButNotQueuedForRebuild()
         {
             Game.Run(Loader, "wait 5", "click LevelGeneratorButton", "click StartLevelGeneratorButton", "wait 60", (Action)(() =>
             {

@@ -20,7 +20,7 @@ using static Tests.GameKit;
 
 namespace Tests
 {
-    /// <summary>The console jobs J18 to J33: commands typed as <c>&gt; Command args</c> into the default game's main scene.</summary>
+    /// <summary>The console's commands, typed as <c>&gt; Command args</c> into the default game's main scene.</summary>
     public class ConsoleTests
     {
         private static int Value(string id) => M<PCResourceManager>().GetResource(id).Value;
@@ -42,7 +42,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J18_HelpKeyBindingRepeatSettingsAndMistakes()
+        public void HelpKeyBindingRepeatSettingsAndMistakes()
         {
             Play(null, new[] { "> help", "> HotKeysInfo", "> TribeCommandsInfo", "> Nope", "> IncreaseGameSpeed fast", "> CreateNewKeyBinding Blah",
                     "> CreateNewKeyBinding F7", "> ChangeResourceBy Wood 5", "key F7", "key F4", "> OpenGraphicSettings",
@@ -53,7 +53,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J19_DiagnosticsShowRequestsFpsTelemetryAndSeparateQuickSaves()
+        public void DiagnosticsShowRequestsFpsTelemetryAndSeparateQuickSaves()
         {
             string data = Game.NewDataFolder();
             Play(data, new[] { "> IncreaseGameSpeed 500", Act(() => Assert.Equal(100, Time.timeScale)), "> IncreaseGameSpeed 1", "> LogCurrentRequests", "> LogLevelGenerator",
@@ -68,7 +68,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J20_ResourcesAndInfluenceChangeAndRefuseWhatIsOutOfRange()
+        public void ResourcesAndInfluenceChangeAndRefuseWhatIsOutOfRange()
         {
             string output = Play(null, new[] { "> ChangeAllUnlockedResourcesBy 10", "> ChangeAllBy 5", "> ChangeResourceBy Wood 7", "> ChangeResourceBy Gold 7",
                     Act(() => Assert.Equal((22, 5), (Value("Wood"), Value("Electronics")))), "> SetAllTo0", "> ChangeAllBy100", "> SetResourceTo Plastic 4", "> SetResourceTo Gold 1",
@@ -79,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J21_SuppliesOfTheSelectedTileAndTheWholeMap()
+        public void SuppliesOfTheSelectedTileAndTheWholeMap()
         {
             PCResourceDepositInstance Deposit(int x, int y) => Tile(x, y).Content.TileResource ?? Tile(x, y).Content.GetResource();
             int Amount(PCResourceDepositInstance deposit, string id) => deposit.ResourceDepositsCollection.Amounts.Single(a => a.Resource.GetId() == id).Amount;
@@ -102,7 +102,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_PopulationSicknessHealingAndTheLastDeath()
+        public void PopulationSicknessHealingAndTheLastDeath()
         {
             string data = Game.NewDataFolder();
             int Sick() => Citizens.GetActiveTribes().Sum(t => t.Citizens.Count(c => c.CitizenDiseaseManager.IsSick()));
@@ -116,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J23_TribesArriveEmergeMergeAndLeave()
+        public void TribesArriveEmergeMergeAndLeave()
         {
             int Total() => Citizens.GetTotalCitizenCount();
             int total = 0;
@@ -129,7 +129,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J24_TribeAttributesRelationsLeadersAndComments()
+        public void TribeAttributesRelationsLeadersAndComments()
         {
             string output = Play(null, new[] { "> SetCitizensInTribeTo 2 5", "> AddStatusToTribe 1 Grieving", "> AddTraitToTribe 1 Curious", "> SetTribeUnrestTo 1 500", "> SetUnrestToAll 20",
                     "> TryGetNextExpTier 1", "> ChangeRelation 1 9 40", "> ChangeRelation 1 2 40", "> Relations_RecalculatePredictions", "> TribesRelations",
@@ -148,7 +148,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J25_TribeStatisticTablesShowOnTheHud()
+        public void TribeStatisticTablesShowOnTheHud()
         {
             string[] tables = { "Population", "CommonCitizens", "TotalCommonCitizens", "SickCount", "IdleCount", "Relations", "RelationsChanges", "RelationsDestinations",
                 "RelationsBrackets", "RelationsDestinationBrackets", "Collaborations" };
@@ -160,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J26_NeedsAreSatisfiedToggledAndUnlocked()
+        public void NeedsAreSatisfiedToggledAndUnlocked()
         {
             void Needs(string expected) => Assert.Equal(expected, string.Join(" ", Drifters.Needs.Select(n => n.ID[..2] + (n.Off ? "-" : "") + (n.Unlocked ? "" : "!") + n.Satisfaction)));
             Play(null, new[] { "> ChangeAllNeedsSatisfactionInAllTribes 10", "> FullySatisfyNeedInTribe 1 Water", "> ChangeTheNeedSatisfactionInTribe 1 Food 40",
@@ -175,7 +175,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_BuildingsRoadsAndTheRadio()
+        public void BuildingsRoadsAndTheRadio()
         {
             Play(null, new[] { "> LogIDAndPosition", "point 64 61", "key Mouse0", "> LogIDAndPosition", "> InstantlyFinishBuildingSelected", "> UnlockAllBuildings",
                     "> UnlockAllRoads", "> ToggleInstantConstruction", "> UpgradeFirstEncampmentToWarehouse", "> SkipSearchTime", "> SkipMarchTime", "> RequestDefinedWave 2",
@@ -191,7 +191,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J28_EventsChoicesHistoryAndCityFlags()
+        public void EventsChoicesHistoryAndCityFlags()
         {
             Play(null, new[] { "> DisableEvents", "> IncreaseGameSpeed 100", "wait 30", "> IncreaseGameSpeed 1", Act(() => Assert.DoesNotContain(M<PCGameEventsManager>().GetState().Events, e => e.Activated)),
                     "> EnableEvents", "> EnqueueMiniEventsInvoke", "> EnqueueEventsInvoke", "> TryEventByID Nope", "> TryEventByID Traders", "> SetResourceTo Wood 20",
@@ -203,7 +203,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J29_QuestsStartSkipAndKeepPromises()
+        public void QuestsStartSkipAndKeepPromises()
         {
             Play(null, new[] { "> SkipCurrentQuest", "> StartQuest Nope", "> TryStartQuest Garden", "> StartQuest Scavenge", "> SkipQuestWithId Shelter", "> SkipCurrentQuest",
                     "> RemoveContentLock PromiseQuests", "> BlockNewQuestsModeON", "> TryStartQuest RadioRepair", "> BlockNewQuestsModeOFF", "> TryStartQuest RadioRepair",
@@ -214,7 +214,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J30_LawsAndTheirCooldown()
+        public void LawsAndTheirCooldown()
         {
             PCLawManagerState Laws() => M<PCLawManager>().GetState();
             Play(null, new[] { "> TryActivateLawByID Nope", "> TryActivateLawByID Assembly", "> TryEstablishLawForTribesCount Rationing 5", "> RemoveContentLock Laws", "> TryEstablishLawForTribesCount Rationing 1",
@@ -225,7 +225,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J31_UnlocksAndCheatPresets()
+        public void UnlocksAndCheatPresets()
         {
             bool Unlocked(string perk) => M<PCTechTreeManager>().GetState().PerksById[perk].Unlocked;
             float Floor() => RTS_Camera.Instance.minCameraHeight;
@@ -240,7 +240,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J32_LogsFormulasOnboardingAndTheStoryEnd()
+        public void LogsFormulasOnboardingAndTheStoryEnd()
         {
             string data = Game.NewDataFolder();
             string output = Play(data, new[] { "> SetResourceTo GoodFood 10", "> CheckFormulaResult FoodPerDay", "> CheckFormulaResult Nope", "> StartChapterWithId Growth",
@@ -254,7 +254,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J33_WeatherViewInputLocalizationDebugLayoutsAudioAndAchievements()
+        public void WeatherViewInputLocalizationDebugLayoutsAudioAndAchievements()
         {
             string data = Game.NewDataFolder();
             PCDayPhaseSettingsManager Weather() => PCDayPhaseSettingsManager.Instance;

@@ -18,7 +18,7 @@ using static Tests.GameKit;
 
 namespace Tests
 {
-    /// <summary>Jobs J1 to J7, run from the start's main menu.</summary>
+    /// <summary>The main menu's jobs, run from the start.</summary>
     public class MenuJobsTests
     {
         /// <summary>Past the splash, or Continue with no save, which does nothing.</summary>
@@ -37,7 +37,7 @@ namespace Tests
         private static string Folder(string data, string path) => Directory.CreateDirectory(Path.Combine(data, path)).FullName;
 
         [Fact]
-        public void J1_MainMenuOpens()
+        public void MainMenuOpens()
         {
             typeof(PCUIMainMenuWindowController).GetField("WasSplashScreenShown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             string data = Game.NewDataFolder();
@@ -56,7 +56,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_KeysMoveTheSelectionAndPressTheButton()
+        public void KeysMoveTheSelectionAndPressTheButton()
         {
             string output = Game.Run("", Menu("press Up", "press Down", "press Down", (Action)(() => Assert.Equal("LoadGameButton", Selected)), "press Submit",
                 (Action)(() => Assert.True(GameObject.Find("LoadGameMenuContainer"))), "click BackButton", "wait 1",
@@ -65,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_SectionsOpenAndALoadGameClickLoadsTheSave()
+        public void SectionsOpenAndALoadGameClickLoadsTheSave()
         {
             string data = Game.NewDataFolder();
             foreach ((string name, int day) in new[] { ("Old", 1), ("New", 2) })
@@ -83,7 +83,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_ContinueLoadsTheNewestSave()
+        public void ContinueLoadsTheNewestSave()
         {
             string data = Game.NewDataFolder();
             Game.RunIn(data, Loader, Lines(Generate, Play, new object[] { "key F5", "wait 10" }));
@@ -95,7 +95,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_NewGameSetupStartsTheChosenGameAndItsCarouselAndSeedStayInRange()
+        public void NewGameSetupStartsTheChosenGameAndItsCarouselAndSeedStayInRange()
         {
             string output = Game.Run("--development", Menu("click NewGameButton", "click PreviousTribeButton", "hover Carousel", "press ScrollDown", "click NextTribeButton",
                 "click NextTribeButton", "press ScrollDown", "hover AcceptButton", "press ScrollUp", "type LevelGeneratorSeedInputField x1", "click IncrementButton", "screen",
@@ -117,7 +117,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_StartNewGameWindowStartsTheChosenGameWithoutIntroAndClosesOnPause()
+        public void StartNewGameWindowStartsTheChosenGameWithoutIntroAndClosesOnPause()
         {
             Game.Run("--development", Menu("click NewGameButton", "click TribeTile_Keepers", "type LevelGeneratorSeedInputField 555", "click IsPrologueToggle",
                 "choose LevelGeneratorDropdown 2", "click StartNewGameButton", "key Escape", "click StartNewGameButton", "key Escape",
@@ -128,7 +128,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_ModsMenuSwitchesModsAndASaveWithAMissingModIsRefused()
+        public void ModsMenuSwitchesModsAndASaveWithAMissingModIsRefused()
         {
             string data = Game.NewDataFolder();
             Folder(data, "Mods/Alpha");

@@ -12,11 +12,11 @@ using static Tests.GameKit;
 
 namespace Tests
 {
-    /// <summary>Jobs J8 to J16, run from the start.</summary>
+    /// <summary>The game's jobs, run from the start.</summary>
     public class GameJobsTests
     {
         [Fact]
-        public void J8_ScenarioLoaderStartsEveryKindOfGame()
+        public void ScenarioLoaderStartsEveryKindOfGame()
         {
             string data = Game.NewDataFolder();
             string output = Game.RunIn(data, Loader, "wait 5", "screen", "click LevelGeneratorButton", "choose LevelGeneratorDropdown 1",
@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_LoadingScreenShowsProgressPromptAndIntro()
+        public void LoadingScreenShowsProgressPromptAndIntro()
         {
             PCLoadingScreenManager manager = null;
             bool faded = false;
@@ -65,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J10_NewGameLoadsScenesInOrderAndStartsTime()
+        public void NewGameLoadsScenesInOrderAndStartsTime()
         {
             int atPrompt = 0, beforeKey = 0, playing = 0;
             bool generated = false;
@@ -82,7 +82,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J11_QuickSaveWritesMetaAndEveryRoot()
+        public void QuickSaveWritesMetaAndEveryRoot()
         {
             string data = Game.NewDataFolder();
             int roots = 0;
@@ -99,7 +99,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_LoadRestoresTheSavedGame()
+        public void LoadRestoresTheSavedGame()
         {
             string data = Game.NewDataFolder();
             int afterLoad = -1;
@@ -124,7 +124,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J13_BackToMainMenuAndExit()
+        public void BackToMainMenuAndExit()
         {
             Game.Run(Loader, Lines(Generate, Play, new object[] { "key Escape", "click MainMenuButton", "wait 20",
                 (Action)(() => Assert.DoesNotContain(new[] { "PCGame", "PCWorld", "PCUI", "PCLevelGenerator" }, IsLoaded)) }));
@@ -137,7 +137,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_UnreadableSaveGoesBackToMenuOnEsc()
+        public void UnreadableSaveGoesBackToMenuOnEsc()
         {
             string data = Game.NewDataFolder();
             Directory.CreateDirectory(Path.Combine(data, "Saves"));
@@ -150,7 +150,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_GameOverAndStoryCompleteReportTheMission()
+        public void GameOverAndStoryCompleteReportTheMission()
         {
             string data = Game.NewDataFolder();
             Game.RunIn(data, Loader, Lines(DefaultGame, new object[] { "> StartChapterWithId Epilogue", "> RemoveAll" }));
@@ -165,7 +165,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_SaveAndLoadCommandsUseTestSave()
+        public void SaveAndLoadCommandsUseTestSave()
         {
             string data = Game.NewDataFolder();
             bool saved = false, loaded = false;

@@ -7,7 +7,7 @@ using static Tests.GameKit;
 
 namespace Tests
 {
-    /// <summary>The population model of the console's jobs J22 to J26, as their commands drive it.</summary>
+    /// <summary>The population model, as the console's population commands drive it.</summary>
     public class PopulationTests
     {
         /// <summary>A day ends: from the tick before the rest phase to past it.</summary>
@@ -19,7 +19,7 @@ namespace Tests
         private static float Need(string id) => Drifters.Needs.Single(n => n.ID == id).Satisfaction;
 
         [Fact]
-        public void J22_CitizensComeGoSickenAndHeal()
+        public void CitizensComeGoSickenAndHeal()
         {
             string output = Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J23_TribesMeetArriveMergeSplitAndLeave()
+        public void TribesMeetArriveMergeSplitAndLeave()
         {
             Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
@@ -63,7 +63,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J24_UnrestRelationsLeadersAndComments()
+        public void UnrestRelationsLeadersAndComments()
         {
             string output = Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J26_NeedsTakePercentagesWhenUnlockedAndDecayWhenOn()
+        public void NeedsTakePercentagesWhenUnlockedAndDecayWhenOn()
         {
             Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {

@@ -16,7 +16,7 @@ using Lock = PC.ContentLock.PCContentLockManagerState.EContentLockType;
 
 namespace Tests
 {
-    /// <summary>The story systems the console's jobs J28 to J32 drive.</summary>
+    /// <summary>The story systems the console's story commands drive.</summary>
     public class StoryTests
     {
         private static PCGameEventsManagerState Events => M<PCGameEventsManager>().GetState();
@@ -29,7 +29,7 @@ namespace Tests
         private static string Top(PCCitizenLeader leader) => Quests.GetLeadersHighestPriorityAvailableQuestData(leader, PromiseQuestType.MainChain)?.Quest.GetId();
 
         [Fact]
-        public void J28_EventsReportUnmetConditionsAndPickDueOnes()
+        public void EventsReportUnmetConditionsAndPickDueOnes()
         {
             Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
@@ -56,7 +56,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J29_QuestsSucceedOnTheirGoalsAndPromisesGoToTheirLeaders()
+        public void QuestsSucceedOnTheirGoalsAndPromisesGoToTheirLeaders()
         {
             PCCitizenLeader mara = null;
             Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
@@ -85,7 +85,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J30_J31_J32_LawCooldownPerksFormulasAndOnboarding()
+        public void LawCooldownPerksFormulasAndOnboarding()
         {
             string output = Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {

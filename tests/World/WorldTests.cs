@@ -7,7 +7,7 @@ using static Tests.GameKit;
 
 namespace Tests
 {
-    /// <summary>The world model of the console's jobs J20, J21 and J27, driven as their commands drive it.</summary>
+    /// <summary>The world model, as the console's resource, supply and building commands drive it.</summary>
     public class WorldTests
     {
         private static PCResourceManager Resources => Asset<PCResourceManager>("Managers/PCResourceManager");
@@ -18,7 +18,7 @@ namespace Tests
         private static int Amount(PCResourceDepositInstance deposit, string id) => deposit.ResourceDepositsCollection.GetValueByResourceData().Single(a => a.Key.GetId() == id).Value;
 
         [Fact]
-        public void J20_ResourcesStopAtZeroAndInfluenceAtOneHundred()
+        public void ResourcesStopAtZeroAndInfluenceAtOneHundred()
         {
             Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
@@ -30,7 +30,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J21_SuppliesDepleteOnlyWhileDepletionIsOnReplenishOverTicksAndRefuseUnknownResources()
+        public void SuppliesDepleteOnlyWhileDepletionIsOnReplenishOverTicksAndRefuseUnknownResources()
         {
             string output = Game.Run(Loader, Lines(DefaultGame, new[] { Act(() =>
             {
@@ -48,7 +48,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_GeneratedMapBuildingsUpgradeBuildAndRunTheRadio()
+        public void GeneratedMapBuildingsUpgradeBuildAndRunTheRadio()
         {
             string output = Game.Run(Loader, Lines(Generate, Play, new[] { Act(() =>
             {
